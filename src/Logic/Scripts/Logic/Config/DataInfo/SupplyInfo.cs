@@ -1,0 +1,5 @@
+public class SupplyInfo
+{
+	public int Member { get; set; }
+	public string Corps { get; set; }
+}
