@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Net_Message;
-using belrafen_common;
+using cwbk_common;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 

@@ -1961,7 +1961,7 @@ public class CombatManager
                     Cob.SettleOrder(orderbackcom);
                 }                
 
-                int seaRegRecruitmentMax = lord.ArmyManager.SimulateRecruit(seaReg.Id,shouldGetArmyCnt);
+                Dictionary<int, int> seaRegRecruitmentMax = lord.ArmyManager.SimulateRecruit(seaReg.Id,shouldGetArmyCnt);
 
                 bool enough = lord.SupplyManager.CheckSupply(seaRegRecruitmentMax);
                 while (!enough)

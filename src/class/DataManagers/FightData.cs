@@ -1,7 +1,7 @@
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System.Collections.Generic;
-using belrafen_common;
+using cwbk_common;
 
 /// <summary>
 /// 战斗数据

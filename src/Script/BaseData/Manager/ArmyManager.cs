@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using System.Collections.Generic;
 using System.Linq;
-using SwiftFramework.Core;
 
 public class ArmyManager
 {

@@ -1,10 +1,8 @@
 using UnityEngine;
 using Net_Client;
-using Net_Share;
 using Net_Message;
 using System.IO;
 using Newtonsoft.Json.Linq;
-using GF.FSM;
 
 public class StartUp : MonoBehaviour
 {

@@ -5,7 +5,6 @@ using HedgehogTeam.EasyTouch;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
-using DataModel;
 
 /// <summary>
 /// 出将UI

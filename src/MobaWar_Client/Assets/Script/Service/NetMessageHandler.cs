@@ -1,12 +1,8 @@
 using Base;
-using Door;
 using Framework;
-using Game;
-using MyProtocol;
 using Net_Client;
 using Net_Message;
 using UnityEngine;
-using Base.Lib;
 using UnityEngine.UI;
 using Newtonsoft.Json.Linq;
 using System;

@@ -136,4 +136,5 @@ public class RegionType
     public const int Land = 1;
     public const int Sea = 2;
     public const int Port = 3;
+    public const int Conflagration = 4;
 }

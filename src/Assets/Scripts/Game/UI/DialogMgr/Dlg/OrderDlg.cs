@@ -140,7 +140,7 @@ public class OrderDlg : MonoBehaviour
             {
                 CombatManager.Instance.Cob.Deploy(lord, newOrder.Id, regionId);
                 lord.OrderManager.recordLst.Add(newOrder);
-                    OperateManager.Instance.AddOperate(OperateType.Deploy, new int[] { newOrder.Id});
+                    OperateManager.Instance.AddOperate(OperateType.DeployOrder, new int[] { newOrder.Id});
                 CloseDlg();
             }
             else
@@ -217,7 +217,7 @@ public class OrderDlg : MonoBehaviour
         {
             Lord lord = CombatManager.Instance.Cob.DataMgr.LordMgr.GetLordById(CombatManager.Instance.Cob.DataMgr.LordMgr.MyLordid);
             Order oldOrder = lord.OrderManager.GetDeployedOrder(regionId);
-            OperateManager.Instance.AddOperate(OperateType.Modify, new int[2] { oldOrder.Id, orderId });
+            OperateManager.Instance.AddOperate(OperateType.ModifyOrder, new int[2] { oldOrder.Id, orderId });
             CombatManager.Instance.Cob.Modify(lord, regionId, orderId);
             CloseDlg();
         }
