@@ -340,18 +340,18 @@ namespace UnityEngine
         internal static void Refresh(GameObject go)
         {
             if (!go.live || go.destroyed) return;
-            bool active = go.activeInHierarchy;
             foreach (Component c in go.components.ToArray())
             {
                 MonoBehaviour b = c as MonoBehaviour;
                 if (b == null || b.destroyed) continue;
+                bool active = go.activeInHierarchy;
                 if (active && !b.awoken)
                 {
                     b.awoken = true;
                     behaviours.Add(b);
                     Call(b, "Awake");
                 }
-                bool want = active && b.enabled && !b.destroyed;
+                bool want = go.activeInHierarchy && b.enabled && !b.destroyed;
                 if (want != b.enabledState)
                 {
                     b.enabledState = want;

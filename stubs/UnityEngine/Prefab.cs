@@ -193,6 +193,9 @@ namespace UnityEngine
 
         /// <summary>"fields": values for the fields or properties of the node's components;
         /// for an object reference, a path from the prefab root (a sprite or texture: its name).</summary>
+        /// <summary>Fields a description sets to null on purpose: binding leaves them null.</summary>
+        static readonly HashSet<(Component, FieldInfo)> keptNull = new HashSet<(Component, FieldInfo)>();
+
         static void ApplyFields(GameObject go, JsonElement desc, GameObject root)
         {
             if (!desc.TryGetProperty("fields", out JsonElement fields)) return;
@@ -205,7 +208,8 @@ namespace UnityEngine
                     PropertyInfo prop = f == null ? c.GetType().GetProperty(p.Name) : null;
                     Type type = f?.FieldType ?? prop?.PropertyType;
                     if (type == null || (prop != null && !prop.CanWrite)) continue;
-                    object value = FromJson(p.Value, type, root);
+                    object value = p.Value.ValueKind == JsonValueKind.Null ? null : FromJson(p.Value, type, root);
+                    if (value == null && f != null) keptNull.Add((c, f));
                     if (f != null) f.SetValue(c, value);
                     else prop.SetValue(c, value);
                     set = true;
@@ -269,7 +273,7 @@ namespace UnityEngine
                     Type type = f.FieldType;
                     if (typeof(Object).IsAssignableFrom(type))
                     {
-                        if ((Object)f.GetValue(c) == null) f.SetValue(c, Bind(c.gameObject, f.Name, type, work, true));
+                        if ((Object)f.GetValue(c) == null && !keptNull.Contains((c, f))) f.SetValue(c, Bind(c.gameObject, f.Name, type, work, true));
                         continue;
                     }
                     Type item = type.IsArray ? type.GetElementType() : type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>) ? type.GetGenericArguments()[0] : null;

@@ -135,13 +135,20 @@ namespace UnityEngine.UI
         bool isActiveAndEnabled { get { return enabled && gameObject.activeInHierarchy; } }
     }
 
-    public class Toggle : Selectable
+    /// <summary>At most one toggle of a group is on.</summary>
+    public class ToggleGroup : Behaviour
+    {
+        [SerializeField] public bool allowSwitchOff;
+    }
+
+    public class Toggle : Selectable, IPointerClickHandler
     {
         [Serializable] public class ToggleEvent : UnityEvent<bool> { }
         [SerializeField] public ToggleEvent onValueChanged = new ToggleEvent();
+        [SerializeField] public ToggleGroup group;
         [SerializeField] bool isOnValue;
 
-        /// <summary>Setting a new value raises onValueChanged, as in Unity.</summary>
+        /// <summary>Setting a new value raises onValueChanged, as in Unity; turning one on turns its group's others off.</summary>
         public bool isOn
         {
             get { return isOnValue; }
@@ -149,8 +156,34 @@ namespace UnityEngine.UI
             {
                 if (isOnValue == value) return;
                 isOnValue = value;
+                if (value && group != null)
+                {
+                    foreach (Toggle other in Members(group.transform))
+                    {
+                        if (other != this) other.isOn = false;
+                    }
+                }
                 onValueChanged.Invoke(value);
             }
+        }
+
+        IEnumerable<Toggle> Members(Transform t)
+        {
+            foreach (Toggle tg in t.GetComponents<Toggle>())
+            {
+                if (tg.group == group) yield return tg;
+            }
+            foreach (Transform child in t.children)
+            {
+                foreach (Toggle tg in Members(child)) yield return tg;
+            }
+        }
+
+        public void OnPointerClick(PointerEventData eventData)
+        {
+            if (!enabled || !interactable) return;
+            if (isOn && group != null && !group.allowSwitchOff) return;
+            isOn = !isOn;
         }
     }
 

@@ -11,7 +11,7 @@ public class DataModelTests
     [Fact]
     public void Deploying_and_removing_orders_counts_the_star_orders()
     {
-        Combat cob = Game.New();
+        Combat cob = Game.Start();
         Lord wei = Game.Lord(1);
         cob.Deploy(wei, 3, 112);
         cob.Deploy(wei, 4, 109);
@@ -35,10 +35,10 @@ public class DataModelTests
     [Fact]
     public void Supply_limits_the_size_and_number_of_army_groups()
     {
-        Combat cob = Game.New();
+        Combat cob = Game.Start();
         Lord wei = Game.Lord(1);
-        Game.Place(1, 112, 1, 1, 1);
-        Game.Place(1, 109, 1, 1);
+        Game.Place(1, 112, 1);
+        Game.Place(1, 109, 1);
         cob.DataMgr.RegionMgr.RecalcSupply(1);
         Assert.Equal(2, wei.SupplyManager.GetSupplyCount());
         Assert.Equal(new List<int> { 3, 2, 2 }, wei.SupplyManager.GetSupplyLimit());
@@ -56,7 +56,7 @@ public class DataModelTests
     [Fact]
     public void Siege_engines_count_only_when_attacking_a_city_and_never_in_defence()
     {
-        Combat cob = Game.New();
+        Combat cob = Game.Start();
         Lord wei = Game.Lord(1);
         List<Army> attackers = Game.Place(1, 110, 1, 3);
         Assert.Equal(5, wei.ArmyManager.ArmyAttackStrength(attackers, 112));
@@ -69,14 +69,15 @@ public class DataModelTests
     [Fact]
     public void Tax_gives_the_tax_and_the_region_money_up_to_the_limit()
     {
-        Game.New();
+        Game.Start();
         MoneyManager money = Game.Lord(1).MoneyManager;
         int changes = 0;
         money.OnMoneyChanged += m => changes++;
+        Assert.Equal(5, money.GetMoneyCount());
         money.TaxOnRegion(112);
-        Assert.Equal(2, money.GetMoneyCount());
+        Assert.Equal(7, money.GetMoneyCount());
         money.TaxOnRegion(101);
-        Assert.Equal(3, money.GetMoneyCount());
+        Assert.Equal(8, money.GetMoneyCount());
         money.AddMoney(30);
         Assert.Equal(money.MoneyLimit, money.GetMoneyCount());
         money.TaxOnRegion(112);
@@ -89,7 +90,7 @@ public class DataModelTests
     [Fact]
     public void Power_tracks_start_from_the_houses_positions()
     {
-        Combat cob = Game.New();
+        Combat cob = Game.Start();
         PowerManager power = cob.DataMgr.PowerMgr;
         Assert.Equal(new List<int> { 1, 2, 3 }, power.GetPowerSequence(ePowerType.eptCrown));
         Assert.Equal(new List<int> { 3, 1, 2 }, power.GetPowerSequence(ePowerType.eptMilitary));
@@ -102,15 +103,13 @@ public class DataModelTests
     [Fact]
     public void Occupied_cities_supply_and_recruitment_follow_the_regions_held()
     {
-        Combat cob = Game.New();
+        Combat cob = Game.Start();
         RegionManager regions = cob.DataMgr.RegionMgr;
-        Game.Place(1, 112, 1);
         Game.Place(1, 103, 1);
-        Game.Place(1, 113, 1);
-        Assert.Equal(2, regions.GetOccupyCitys(1).Count);
-        Assert.Equal(new[] { 112 }, regions.GetOccupyCitys(1, CityType.State).Select(r => r.Id));
+        Assert.Equal(3, regions.GetOccupyCitys(1).Count);
+        Assert.Equal(new[] { 109, 112 }, regions.GetOccupyCitys(1, CityType.State).Select(r => r.Id));
         Assert.Equal(new[] { 103 }, regions.GetOccupyCitys(1, CityType.County).Select(r => r.Id));
-        Assert.Equal(3, regions.GetAllRecruitment(1));
+        Assert.Equal(5, regions.GetAllRecruitment(1));
         Assert.Equal(3, regions.TryRecalcSupply(1));
         Assert.Equal(1, regions.GetRegionByID(302).OccupiedLordId);
 
@@ -126,7 +125,7 @@ public class DataModelTests
     [Fact]
     public void A_data_sync_batch_becomes_objects_of_each_type()
     {
-        Game.New();
+        Game.Start();
         List<SyncObject> received = null;
         CombatManager.Instance.Cob.DataMgr.DataSyncMgr.OnDataChanged_Batch = lst => received = lst;
         JArray array = new JArray
@@ -159,7 +158,7 @@ public class DataModelTests
     [Fact]
     public void Messages_of_another_game_are_dropped()
     {
-        Game.New();
+        Game.Start();
         MsgData msg = new MsgData();
         msg.head.gameid = "other";
         msg.head.msgtype = (int)eMsgHeadDefine.msgDataSync;
