@@ -106,6 +106,11 @@ namespace UnityEngine
         public static void Click(GameObject go)
         {
             if (!go.activeInHierarchy) throw new InvalidOperationException("not active: " + go.name);
+            for (Transform t = go.transform; t != null; t = t.parent)
+            {
+                GraphicRaycaster raycaster = t.GetComponent<GraphicRaycaster>();
+                if (raycaster != null && !raycaster.enabled) throw new InvalidOperationException("does not take clicks now: " + go.name);
+            }
             Vector3 p = go.transform.position;
             PointerEventData data = new PointerEventData { position = new Vector2(p.x + Screen.width / 2f, p.y + Screen.height / 2f), pointerEnter = go };
             IPointerClickHandler[] handlers = go.GetComponents<IPointerClickHandler>();

@@ -1,6 +1,8 @@
 using System.Collections.Generic;
 using System.IO;
 using Net_Message;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -72,15 +74,11 @@ public static class Game
             lords.Add(new Lord { LordID = id, UserName = "player" + id, LordType = (eLordType)id });
         }
         MsgManager.Instance.Gameid = "g1";
+        NetMessageHandler.Run();
         CombatManager.Instance.SetData(myLord, lords);
         CombatManager.Instance.StartCombat();
         Player.Frame();
         return CombatManager.Instance.Cob;
-    }
-
-    public static CFCombat Map
-    {
-        get { return CombatManager.Instance.CFCob; }
     }
 
     public static Lord Lord(int id)
@@ -101,5 +99,69 @@ public static class Game
     public static string Show()
     {
         return Player.Show();
+    }
+
+    public const string Map = "StartUp/CombatParent/CFCombat/";
+
+    /// <summary>One synced object as the server sends it in a msgDataSync array.</summary>
+    public static JObject Obj(int dataType, int lordId, object value, int syncType = DataSyncType.Update)
+    {
+        return new JObject
+        {
+            ["type"] = dataType, ["synctype"] = syncType, ["lordid"] = lordId, ["msgtype"] = 0, ["objid"] = "",
+            ["object"] = JsonConvert.SerializeObject(value),
+        };
+    }
+
+    /// <summary>A step: progress gives each lord 0 (to do) or 1 (done).</summary>
+    public static JObject Step(GameStepType type, string parameters = "", int stepId = 1, int w = 0, int s = 0, int u = 0, int syncType = DataSyncType.Update)
+    {
+        return Obj(DataType.StepProgress, 0, new
+        {
+            Stepid = stepId, stepstyle = 0, steptype = (int)type, Parameters = parameters, Running = 1, Status = 0,
+            dicProgress = new Dictionary<int, int> { { 1, w }, { 2, s }, { 3, u } },
+        }, syncType);
+    }
+
+    /// <summary>The server's msgDataSync, received and handled as the handler does (one message per 10 frames).</summary>
+    public static void Sync(params JObject[] objects)
+    {
+        MsgData msg = new MsgData();
+        msg.head.gameid = MsgManager.Instance.Gameid;
+        msg.head.msgtype = (int)eMsgHeadDefine.msgDataSync;
+        msg.body = new JObject { ["isarray"] = 1, ["array"] = new JArray(objects) }.ToString();
+        MsgManager.Instance.MsgIsComing(msg.ToJson());
+        Player.Frames(10);
+    }
+
+    public static T Find<T>(string path) where T : Component
+    {
+        return Player.Find(path).GetComponent<T>();
+    }
+
+    public static GameObject ArmyObject(Army army)
+    {
+        foreach (Transform t in Player.Find(Map + "ArmyCanvas").transform)
+        {
+            CArmy c = t.GetComponent<CArmy>();
+            if (c != null && c.Data == army) return t.gameObject;
+        }
+        return null;
+    }
+
+    public static GameObject OrderObject(Order order)
+    {
+        foreach (Transform t in Player.Find(Map + "OrderCanvas").transform)
+        {
+            COrder c = t.GetComponent<COrder>();
+            if (c != null && c.Data == order && t.gameObject.activeSelf) return t.gameObject;
+        }
+        return null;
+    }
+
+    public static string Warning()
+    {
+        GameObject tip = GameObject.Find("StartUp/Canvas/WarningTipDlg/txtTip");
+        return tip == null ? null : tip.GetComponent<UnityEngine.UI.Text>().text;
     }
 }
