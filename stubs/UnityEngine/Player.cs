@@ -28,8 +28,8 @@ namespace UnityEngine
             for (int i = 0; i < count; i++) Frame();
         }
 
-        /// <summary>Runs frames about 60 times a second, carrying out the commands read from input
-        /// between frames, until "quit" or the end of input.</summary>
+        /// <summary>Runs frames about 60 times a second, carrying out one command read from input
+        /// between two frames, until "quit" or the end of input.</summary>
         public static void Run(TextReader input, TextWriter output)
         {
             BlockingCollection<string> lines = new BlockingCollection<string>();
@@ -50,12 +50,12 @@ namespace UnityEngine
                     waiting--;
                     continue;
                 }
-                while (waiting == 0 && lines.TryTake(out string line))
+                if (lines.TryTake(out string line))
                 {
                     if (line.Trim() == "quit") return;
                     waiting = Execute(line, output);
                 }
-                if (waiting == 0 && lines.IsCompleted) return;
+                else if (lines.IsCompleted) return;
             }
         }
 
@@ -75,7 +75,7 @@ namespace UnityEngine
                         return int.Parse(parts[1]);
                     case "key":
                         foreach (string k in parts[1].Split('+')) Input.held.Add((KeyCode)Enum.Parse(typeof(KeyCode), k));
-                        return 1;
+                        return 0;
                     case "click":
                         Click(Find(parts[1]));
                         return 0;

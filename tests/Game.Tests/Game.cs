@@ -16,7 +16,7 @@ public static class Game
     static int folders;
 
     /// <summary>Unloads the last scene, then loads the example's scene over an empty data folder.</summary>
-    public static string LoadScene(System.Action<string> prepareDataFolder = null)
+    public static string LoadScene(System.Action<string> prepareDataFolder = null, int port = 0, string data = null)
     {
         foreach (string root in new[] { "StartUp", "NetMessageHandler", "HookManager" })
         {
@@ -24,9 +24,12 @@ public static class Game
             if (go != null) Object.Destroy(go);
         }
         Player.Frame();
-        string data = Path.Combine(Path.GetTempPath(), "sanguo-tests", System.Environment.ProcessId + "-" + folders++);
-        if (Directory.Exists(data)) Directory.Delete(data, true);
-        Directory.CreateDirectory(data);
+        if (data == null)
+        {
+            data = Path.Combine(Path.GetTempPath(), "sanguo-tests", System.Environment.ProcessId + "-" + folders++);
+            if (Directory.Exists(data)) Directory.Delete(data, true);
+            Directory.CreateDirectory(data);
+        }
         System.Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", data);
         prepareDataFolder?.Invoke(data);
         DialogManager.Instance = new DialogManager();
@@ -38,9 +41,29 @@ public static class Game
         OperateManager.Instance = new OperateManager();
         UserInfo.UserID = UserInfo.UserName = string.Empty;
         Scene.Load();
-        GlobalConst.Port = FreePort();
+        GlobalConst.Port = port == 0 ? FreePort() : port;
         Player.Frame();
         return data;
+    }
+
+    /// <summary>Runs frames until the network replies have arrived and been handled.</summary>
+    public static void Settle()
+    {
+        System.DateTime quietSince = System.DateTime.Now, end = quietSince.AddSeconds(5);
+        while (System.DateTime.Now - quietSince < System.TimeSpan.FromMilliseconds(150) && System.DateTime.Now < end)
+        {
+            if (MsgManager.Instance.ReadMsg() != null) quietSince = System.DateTime.Now;
+            Player.Frames(10);
+            System.Threading.Thread.Sleep(5);
+        }
+    }
+
+    /// <summary>Logs in from the login dialog with that name, against the server stand-in.</summary>
+    public static void Login(Server server, string name, string data = null)
+    {
+        LoadScene(port: server.Port, data: data);
+        Run("type " + Dlg.Login + "edtMyName " + name, "click " + Dlg.Login + "btnLogin");
+        Settle();
     }
 
     /// <summary>A loopback port that nothing listens on.</summary>
@@ -53,13 +76,13 @@ public static class Game
         return port;
     }
 
-    /// <summary>Carries out player commands as a user types them; returns what they print.</summary>
+    /// <summary>Carries out player commands as the player does, a frame after each; returns what they print.</summary>
     public static string Run(params string[] commands)
     {
         StringWriter output = new StringWriter();
         foreach (string command in commands)
         {
-            Player.Frames(Player.Execute(command, output));
+            Player.Frames(1 + Player.Execute(command, output));
         }
         return output.ToString();
     }
@@ -102,6 +125,14 @@ public static class Game
     }
 
     public const string Map = "StartUp/CombatParent/CFCombat/";
+
+    public static class Dlg
+    {
+        public const string Login = "StartUp/Canvas/LobbyUI/LoginDlg/";
+        public const string Menu = "StartUp/Canvas/MenuDlg/LeftPanel/";
+        public const string Lobby = "StartUp/Canvas/LobbyUI/LobbyDlg/";
+        public const string Room = "StartUp/Canvas/LobbyUI/RoomDlg/";
+    }
 
     /// <summary>One synced object as the server sends it in a msgDataSync array.</summary>
     public static JObject Obj(int dataType, int lordId, object value, int syncType = DataSyncType.Update)
@@ -159,9 +190,10 @@ public static class Game
         return null;
     }
 
+    /// <summary>The last warning tip shown (it hides itself after two seconds).</summary>
     public static string Warning()
     {
-        GameObject tip = GameObject.Find("StartUp/Canvas/WarningTipDlg/txtTip");
-        return tip == null ? null : tip.GetComponent<UnityEngine.UI.Text>().text;
+        WarningDlg tip = DialogManager.Instance.FindDlg("WarningTipDlg") as WarningDlg;
+        return tip == null ? null : tip.txtTip.text;
     }
 }
