@@ -88,9 +88,13 @@ public static class Game
     }
 
     /// <summary>A game started as the room starts it on the server's reply: I am lord myLord.</summary>
-    public static Combat Start(int myLord = 1)
+    public static Combat Start(int myLord = 1, Server server = null)
     {
-        LoadScene();
+        LoadScene(port: server == null ? 0 : server.Port);
+        if (server != null)
+        {
+            LoginManager.Instance.Login("127.0.0.1", server.Port, null);
+        }
         List<Lord> lords = new List<Lord>();
         foreach (int id in new[] { 1, 2, 3 })
         {
@@ -162,7 +166,10 @@ public static class Game
         msg.head.msgtype = (int)eMsgHeadDefine.msgDataSync;
         msg.body = new JObject { ["isarray"] = 1, ["array"] = new JArray(objects) }.ToString();
         MsgManager.Instance.MsgIsComing(msg.ToJson());
-        Player.Frames(10);
+        for (int i = 0; i < 100 && MsgManager.Instance.ReadMsg() != null; i++)
+        {
+            Player.Frames(10);
+        }
     }
 
     public static T Find<T>(string path) where T : Component

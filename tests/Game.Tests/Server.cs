@@ -29,6 +29,26 @@ public sealed class Server : IDisposable
         get { lock (Log) return Log.ToString(); }
     }
 
+    /// <summary>The bodies of the messages of that type the server has printed, waiting a little for the first.</summary>
+    public System.Collections.Generic.List<JObject> Sent(eMsgHeadDefine type, int atLeast = 1)
+    {
+        System.Collections.Generic.List<JObject> bodies = new System.Collections.Generic.List<JObject>();
+        DateTime end = DateTime.Now.AddSeconds(3);
+        do
+        {
+            bodies.Clear();
+            foreach (string line in Printed.Split('\n'))
+            {
+                string[] parts = line.Split(new[] { ' ' }, 6);
+                if (parts.Length == 6 && parts[2] == type.ToString()) bodies.Add(parts[5].StartsWith("{") ? JObject.Parse(parts[5]) : new JObject());
+            }
+            if (bodies.Count >= atLeast) break;
+            System.Threading.Thread.Sleep(10);
+        }
+        while (DateTime.Now < end);
+        return bodies;
+    }
+
     public void Dispose()
     {
         Game.Stop();

@@ -1,0 +1,183 @@
+using System.Collections.Generic;
+using System.Linq;
+using Net_Message;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>The steps of a turn, each started by the server's sync and played on the map.</summary>
+public class TurnTests
+{
+    const string Step = Game.Map + "StepInfoDlg/";
+    const string Orders = Game.Map + "OrderDlg/transBg/";
+    const string Box = "StartUp/Canvas/MessageBox/";
+
+    static JObject Order(int lord, int id, int position)
+    {
+        return Game.Obj(DataType.Order, lord, new { Id = id, Position = position, Available = position == 0 });
+    }
+
+    [Fact]
+    public void Deploy_finishes_with_the_orders_sent_and_an_empty_deploy_asks_first()
+    {
+        using (Server server = new Server())
+        {
+            Game.Start(1, server);
+            Game.Sync(Game.Step(GameStepType.gstDeployOrder));
+            Game.Run("click " + Step + "btnFinish");
+            Assert.Equal("您没有部署任何指令，确定进入下一阶段吗？", Game.Find<Text>(Box + "txtMsg").text);
+            Assert.True(Player.Find(Step + "txtInfo") != null);
+            Game.Run("click " + Box + "btnNo");
+            Assert.Empty(server.Sent(eMsgHeadDefine.msgDeployStep_End, 0));
+
+            Game.Run("click " + Game.Map + "RegionCanvas/许昌", "click " + Orders + "行军+1", "click " + Game.Map + "RegionCanvas/洛阳", "click " + Orders + "防御1");
+            Game.Run("click " + Step + "btnFinish");
+            Assert.Equal(new Dictionary<int, int> { { 3, 112 }, { 4, 109 } },
+                JsonConvert.DeserializeObject<Dictionary<int, int>>(server.Sent(eMsgHeadDefine.msgDeployOrder).Single().Value<string>("orderdic")));
+            Assert.Single(server.Sent(eMsgHeadDefine.msgDeployStep_End));
+            Assert.Null(GameObject.Find(Step + "txtInfo"));
+            Assert.Equal(RoundState.Deploy_Waiting, CombatManager.Instance.Cob.DataMgr.RoundInfoMgr.GetRoundState());
+
+            Game.Sync(Game.Step(GameStepType.gstDeployOrder, w: 1));
+            Assert.Equal("第1回合：等待蜀吴部署指令", Game.Find<Text>(Step + "txtInfo").text);
+        }
+    }
+
+    [Fact]
+    public void Modify_changes_one_order_and_sends_it()
+    {
+        using (Server server = new Server())
+        {
+            Game.Start(1, server);
+            Game.Sync(Order(1, 2, 112), Order(1, 4, 109), Game.Step(GameStepType.gstModifyOrder));
+            Game.Run("click " + Game.Map + "RegionCanvas/许昌", "click " + Orders + "征税1");
+            Assert.Equal(112, Game.Lord(1).OrderManager.GetOrderByID(13).Position);
+            Assert.Equal(0, Game.Lord(1).OrderManager.GetOrderByID(2).Position);
+            Game.Run("click " + Game.Map + "RegionCanvas/洛阳");
+            Assert.Equal("已修改过指令！", Game.Warning());
+            Game.Run("click " + Step + "btnFinish");
+            JObject modify = server.Sent(eMsgHeadDefine.msgModifyOrder).Single();
+            Assert.Equal(112, modify.Value<int>("regionid"));
+            Assert.Equal(13, modify.Value<int>("dstorderid"));
+            Assert.Single(server.Sent(eMsgHeadDefine.msgModifyOrderStep_End));
+
+            Game.Sync(Game.Step(GameStepType.gstModifyOrder, stepId: 2));
+            Player.Click(Game.OrderObject(Game.Lord(1).OrderManager.GetOrderByID(4)));
+            Assert.Equal(0, Game.Lord(1).OrderManager.GetOrderByID(4).Position);
+            Game.Run("click " + Step + "btnFinish");
+            JObject removed = server.Sent(eMsgHeadDefine.msgRemoveOrder).Single();
+            Assert.Equal(4, removed.Value<int>("orderid"));
+        }
+    }
+
+    static JObject Side(int lord, bool attack, string armies, int strength, int hero = 0)
+    {
+        return new JObject
+        {
+            ["Lord"] = lord, ["ArmyStrength"] = strength, ["OrderStrength"] = 0, ["LandSupportStrength"] = 0, ["SeaSupportStrength"] = 0,
+            ["OtherSupport"] = 0, ["attack"] = attack ? 1 : 0, ["AttackRegion"] = 109, ["DefendRegion"] = 110, ["ArmyLst"] = armies,
+            ["OrderInfo"] = attack ? 2 : 0, ["Hero"] = hero, ["OrderStrengthMul"] = 1, ["heroCombatStrength"] = 0, ["skillAddSword"] = 0,
+            ["skillAddShield"] = 0, ["skillAddStrength"] = 0, ["BeforeFightStrength"] = strength,
+        };
+    }
+
+    /// <summary>魏 (army 101 from 洛阳) attacks 蜀 (army 100 at 新野).</summary>
+    static JObject[] Battle(int state = 0, int loser = 0, int weiHero = 0, int shuHero = 0)
+    {
+        return new[]
+        {
+            Game.Obj(DataType.Region, 0, new { Id = 110, OccupiedLordId = 2 }),
+            Game.Obj(DataType.Army, 2, new { Id = 100, Type = 1, Position = 110, Status = 1 }),
+            Game.Obj(DataType.FightData, 0, new JObject
+            {
+                ["Fightid"] = "f1", ["usePowerLordId"] = 0, ["Loser"] = loser, ["state"] = state, ["ArmyKillLst"] = "",
+                ["AttackData"] = Side(1, true, "101", 1, weiHero), ["DefendData"] = Side(2, false, "100", 1, shuHero), ["OtherSupData"] = new JObject(),
+            }),
+        };
+    }
+
+    static JObject[] With(JObject[] objects, JObject step)
+    {
+        return objects.Concat(new[] { step }).ToArray();
+    }
+
+    [Fact]
+    public void A_fighter_picks_a_hero_and_decides_on_the_tiger_tally()
+    {
+        using (Server server = new Server())
+        {
+            Game.Start(1, server);
+            Game.Sync(With(Battle(), Game.Step(GameStepType.gstSelectWarrior, u: 1, syncType: DataSyncType.Add)));
+            Assert.Equal("第1回合：请选择出战的武将", Game.Find<Text>(Step + "txtInfo").text);
+            Assert.Equal("新野之战", Game.Find<Text>(Game.Map + "HeroDlg/FightInfo/CombatName").text);
+            Game.Run("click " + Game.Map + "HeroDlg/FightButton");
+            Assert.Equal("请选择出战武将！", Game.Warning());
+            Game.Run("click " + Game.Map + "HeroDlg/MyHeroOb/MyActiveHeroParent/HeroTemplateObj(Clone)#1/SelectButton", "click " + Game.Map + "HeroDlg/FightButton");
+            Assert.Equal(12, server.Sent(eMsgHeadDefine.msgSelectWarrior).Single().Value<int>("warriorid"));
+            Assert.Single(server.Sent(eMsgHeadDefine.msgSelectWarrior_End));
+
+            Game.Sync(With(Battle(0, 0, 12, 21), Game.Step(GameStepType.gstBattle_MilitaryPower, stepId: 2, s: 1, u: 1)));
+            Assert.Equal("是否使用虎符", Game.Find<Text>(Box + "txtMsg").text);
+            Game.Run("click " + Box + "btnYes");
+            JObject tally = server.Sent(eMsgHeadDefine.msgBattle_MilitaryPower_End).Single();
+            Assert.Equal(2, tally.Value<int>("looser"));
+            Assert.Equal(1, tally.Value<int>("usepower"));
+        }
+    }
+
+    [Fact]
+    public void The_third_lord_chooses_whom_to_assist_and_follows_the_battle_in_pop_messages()
+    {
+        using (Server server = new Server())
+        {
+            Game.Start(3, server);
+            Game.Sync(With(Battle(), Game.Step(GameStepType.gstAssist, w: 1, s: 1)));
+            Assert.Equal("第1回合：请选择支援的一方", Game.Find<Text>(Step + "txtInfo").text);
+            Assert.Equal("魏", Game.Find<Text>(Step + "LordBtns_0/Text").text);
+            Assert.Equal("不支援", Game.Find<Text>(Step + "LordBtns_2/Text").text);
+            Game.Run("click " + Step + "LordBtns_1");
+            JObject assist = server.Sent(eMsgHeadDefine.msgBattle_OtherAssist).Single();
+            Assert.Equal(3, assist.Value<int>("me"));
+            Assert.Equal(2, assist.Value<int>("myfavorite"));
+            Assert.Single(server.Sent(eMsgHeadDefine.msgAssist_End));
+
+            Game.Sync(With(Battle(), Game.Step(GameStepType.gstSelectWarrior, stepId: 2, u: 1, syncType: DataSyncType.Add)));
+            Assert.Null(GameObject.Find(Game.Map + "HeroDlg"));
+            Game.Run("wait 200", "click " + Game.Map + "PopMsgDlg/transContainer/OriginalMsgItem(Clone)/btnIcon");
+            Assert.Equal("<color=#F2BF1A>魏</color>进攻<color=#33B233>蜀</color>的新野", Game.Find<Text>(Game.Map + "PopMsgDlg/transContainer/OriginalMsgItem(Clone)/goPop/txtHint").text);
+            Assert.NotNull(GameObject.Find(Game.Map + "HeroDlg"));
+            Game.Run("click " + Game.Map + "HeroDlg/CloseButton");
+
+            Game.Sync(With(Battle(2, 2, 12, 21), Game.Step(GameStepType.gstBattle_Retreat, stepId: 3, w: 1, u: 1)));
+            Game.Run("wait 200");
+            Assert.Equal("第1回合：等待蜀撤退", Game.Find<Text>(Step + "txtInfo").text);
+            Game.Run("click " + Game.Map + "PopMsgDlg/transContainer/OriginalMsgItem(Clone)/btnIcon");
+            Assert.Equal("<color=#F2BF1A>魏</color>赢得了新野之战", Game.Find<Text>(Game.Map + "PopMsgDlg/transContainer/OriginalMsgItem(Clone)/goPop/txtHint").text);
+        }
+    }
+
+    [Fact]
+    public void The_loser_retreats_to_a_highlighted_region_and_loses_its_casualties()
+    {
+        using (Server server = new Server())
+        {
+            Combat cob = Game.Start(2, server);
+            Game.Sync(With(Battle(2, 2, 12, 21), Game.Step(GameStepType.gstBattle_Retreat, w: 1, u: 1)));
+            Assert.Equal(RoundState.Retreat, cob.DataMgr.RoundInfoMgr.GetRoundState());
+            Assert.Equal("第1回合：战败，请选择撤退的区域", Game.Find<Text>(Step + "txtInfo").text);
+            Assert.Equal(128f / 255, Game.Find<Image>(Game.Map + "RegionCanvas/汉中").color.a, 3);
+            Game.Run("click " + Game.Map + "HeroDlg/OkButton", "click " + Game.Map + "RegionCanvas/许昌");
+            Assert.Equal(" 需撤退到最优解区域！", Game.Warning());
+            Game.Run("click " + Game.Map + "RegionCanvas/汉中");
+            Army retreated = Game.Lord(2).ArmyManager.GetArmyById(100);
+            Assert.Equal(108, retreated.Position);
+            Assert.Equal(ArmyStatus.Defeated, retreated.Status);
+            Assert.Equal(108, server.Sent(eMsgHeadDefine.msgRetreatArmy).Single().Value<int>("toregionid"));
+            Assert.Single(server.Sent(eMsgHeadDefine.msgKillArmy));
+            Assert.Single(server.Sent(eMsgHeadDefine.msgBattle_Retreat_End));
+            Assert.Equal(0f, Game.Find<Image>(Game.Map + "RegionCanvas/汉中").color.a);
+        }
+    }
+}
