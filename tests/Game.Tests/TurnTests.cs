@@ -180,4 +180,127 @@ public class TurnTests
             Assert.Equal(0f, Game.Find<Image>(Game.Map + "RegionCanvas/汉中").color.a);
         }
     }
+
+    [Fact]
+    public void A_raid_on_a_tax_order_moves_a_coin_and_an_abandoned_raid_is_settled()
+    {
+        using (Server server = new Server())
+        {
+            Game.Start(1, server);
+            Game.Sync(
+                Game.Obj(DataType.Region, 0, new { Id = 113, OccupiedLordId = 2 }),
+                Game.Obj(DataType.Army, 2, new { Id = 100, Type = 1, Position = 113, Status = 1 }),
+                Order(1, 7, 112), Order(1, 8, 109), Order(2, 13, 113), Game.Step(GameStepType.gstStrike));
+            Game.Run("click " + Step + "btnFinish");
+            Assert.Equal("必须结算一个突袭指令", Game.Warning());
+            Assert.NotNull(GameObject.Find(Step + "txtInfo"));
+
+            Player.Click(Game.OrderObject(Game.Lord(1).OrderManager.GetOrderByID(7)));
+            Player.Click(Game.OrderObject(Game.Lord(2).OrderManager.GetOrderByID(13)));
+            Game.Run("click " + Step + "btnFinish");
+            Assert.Equal(6, Game.Lord(1).MoneyManager.GetMoneyCount());
+            Assert.Equal(4, Game.Lord(2).MoneyManager.GetMoneyCount());
+            JObject strike = server.Sent(eMsgHeadDefine.msgStrikeOrder).Single();
+            Assert.Equal(7, strike.Value<int>("strikeorder"));
+            Assert.Equal(113, strike.Value<int>("targetregion"));
+            Assert.Equal(112, server.Sent(eMsgHeadDefine.msgStrikeOrder_End).Single().Value<int>("regionid"));
+
+            Game.Sync(Game.Step(GameStepType.gstStrike, stepId: 2));
+            Order raid = Game.Lord(1).OrderManager.GetOrderByID(8);
+            Player.Click(Game.OrderObject(raid));
+            Player.Click(Game.OrderObject(raid));
+            Assert.Equal(0, raid.Position);
+            Game.Run("click " + Step + "btnFinish");
+            Assert.Equal(8, server.Sent(eMsgHeadDefine.msgSettleOrder).Single().Value<int>("orderid"));
+            Assert.Equal(109, server.Sent(eMsgHeadDefine.msgStrikeOrder_End, 2)[1].Value<int>("regionid"));
+        }
+    }
+
+    [Fact]
+    public void Leaving_a_region_offers_coin_control_and_revoke_all_takes_every_move_back()
+    {
+        using (Server server = new Server())
+        {
+            Combat cob = Game.Start(1, server);
+            List<Army> armies = Game.Place(1, 110, 1, 1);
+            Game.Sync(Order(1, 2, 110), Game.Step(GameStepType.gstMarch));
+            Player.Click(Game.ArmyObject(armies[0]));
+            Game.Run("click " + Game.Map + "RegionCanvas/襄阳");
+            Player.Click(Game.ArmyObject(armies[1]));
+            Game.Run("click " + Game.Map + "RegionCanvas/汝南");
+            Assert.Equal(" 是否花费1枚铜钱在区域【新野】建立控制权？", Game.Find<Text>(Box + "txtMsg").text);
+            Game.Run("click " + Box + "btnYes");
+            Assert.Equal(1, cob.DataMgr.RegionMgr.GetRegionByID(110).OccupiedType);
+            Assert.Equal(4, Game.Lord(1).MoneyManager.GetMoneyCount());
+            Assert.Contains("MoneyPrefab(Clone)", Game.Show());
+
+            Game.Run("click " + Step + "btnRevoke", "wait 1");
+            Assert.Equal(110, armies[0].Position);
+            Assert.Equal(110, armies[1].Position);
+            Assert.Equal(0, cob.DataMgr.RegionMgr.GetRegionByID(110).OccupiedType);
+            Assert.Equal(5, Game.Lord(1).MoneyManager.GetMoneyCount());
+            Assert.Equal(110, Game.Lord(1).OrderManager.GetOrderByID(2).Position);
+            Assert.DoesNotContain("MoneyPrefab(Clone)", Game.Show());
+
+            Player.Click(Game.ArmyObject(armies[0]));
+            Player.Click(Game.ArmyObject(armies[1]));
+            Game.Run("click " + Game.Map + "RegionCanvas/襄阳", "click " + Box + "btnYes", "click " + Step + "btnFinish");
+            JObject march = server.Sent(eMsgHeadDefine.msgMarchOrder).Single();
+            Assert.Equal(2, march.Value<int>("orderid"));
+            Assert.Equal(new Dictionary<int, int> { { armies[0].Id, 111 }, { armies[1].Id, 111 } }, JsonConvert.DeserializeObject<Dictionary<int, int>>(march.Value<string>("armydic")));
+            Assert.Equal("{\"110\":1}", server.Sent(eMsgHeadDefine.msgMoneyControlRegion).Single().Value<string>("moneyctrldic"));
+            JObject end = server.Sent(eMsgHeadDefine.msgMarchOrder_End).Single();
+            Assert.Equal(0, end.Value<int>("isbattle"));
+            Assert.Equal(110, end.Value<int>("regionid"));
+        }
+    }
+
+    [Fact]
+    public void Marching_by_an_enemy_port_captures_its_ships_once()
+    {
+        using (Server server = new Server())
+        {
+            Combat cob = Game.Start(1, server);
+            List<Army> armies = Game.Place(1, 111, 1);
+            Game.Sync(
+                Game.Obj(DataType.Region, 0, new { Id = 305, OccupiedLordId = 2 }),
+                Game.Obj(DataType.Army, 2, new { Id = 401, Type = 4, Position = 305, Status = 1 }),
+                Order(1, 2, 111), Game.Step(GameStepType.gstMarch));
+            Player.Click(Game.ArmyObject(armies[0]));
+            Game.Run("click " + Game.Map + "RegionCanvas/乌林", "click " + Box + "btnNo");
+            Assert.Equal(0, Game.Lord(2).ArmyManager.GetArmyById(401).Position);
+            Assert.Single(Game.Lord(1).ArmyManager.AllArmysOnRegion(305));
+            Game.Run("click " + Step + "btnFinish");
+            Assert.Equal("[401]", server.Sent(eMsgHeadDefine.msgKillArmy).Single().Value<string>("armylst"));
+
+            Game.Sync(Order(1, 1, 114), Game.Step(GameStepType.gstMarch, stepId: 2));
+            Player.Click(Game.ArmyObject(armies[0]));
+            Game.Run("click " + Game.Map + "RegionCanvas/桂阳", "click " + Box + "btnNo", "click " + Step + "btnFinish");
+            Assert.Equal(2, server.Sent(eMsgHeadDefine.msgMarchOrder_End, 2).Count);
+            Assert.Single(server.Sent(eMsgHeadDefine.msgKillArmy));
+        }
+    }
+
+    [Fact]
+    public void Marching_into_an_enemy_region_previews_the_battle_and_ends_the_march_with_it()
+    {
+        using (Server server = new Server())
+        {
+            Game.Start(1, server);
+            Game.Sync(
+                Game.Obj(DataType.Region, 0, new { Id = 110, OccupiedLordId = 2 }),
+                Game.Obj(DataType.Army, 2, new { Id = 100, Type = 1, Position = 110, Status = 1 }),
+                Order(1, 3, 109), Order(2, 4, 110), Game.Step(GameStepType.gstMarch));
+            Player.Click(Game.ArmyObject(Game.Lord(1).ArmyManager.AllArmysOnRegion(109)[0]));
+            Game.Run("click " + Game.Map + "RegionCanvas/新野");
+            Assert.Equal("新野之战\n我方战力：2    敌方战力：2\n确认发起战斗？", Game.Find<Text>(Box + "txtMsg").text);
+            Game.Run("click " + Box + "btnYes");
+            JObject end = server.Sent(eMsgHeadDefine.msgMarchOrder_End).Single();
+            Assert.Equal(1, end.Value<int>("isbattle"));
+            Assert.Equal(1, end.Value<int>("lordattack"));
+            Assert.Equal(2, end.Value<int>("lorddefend"));
+            Assert.Equal(110, end.Value<int>("regiondefend"));
+            Assert.Equal(3, end.Value<int>("orderattack"));
+        }
+    }
 }

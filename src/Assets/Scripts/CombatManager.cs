@@ -1885,6 +1885,7 @@ public class CombatManager
         lord.ArmyManager.marchDic.Clear();
         lord.ArmyManager.RecruitDic.Clear();
         lord.ArmyManager.MoneyCtrlDic.Clear();
+        lord.ArmyManager.CaptureShipDic.Clear();
         lord.OrderManager.recordLst.Clear();
         CFCob.OrderCanvas.SelectOrderEx(null);
 
