@@ -303,4 +303,94 @@ public class TurnTests
             Assert.Equal(3, end.Value<int>("orderattack"));
         }
     }
+
+    [Fact]
+    public void Recruit_and_upgrade_in_a_city_with_a_recruit_order_then_send_them()
+    {
+        using (Server server = new Server())
+        {
+            Combat cob = Game.Start(1, server);
+            Game.Sync(Order(1, 15, 112), Game.Step(GameStepType.gstRecruit));
+            Assert.Equal("许昌 : 0/2", Game.Find<Text>(Game.Map + "RecruitInfoDlg/Content/Item(Clone)").text);
+            Assert.Equal("3", Game.Find<Text>(Game.Map + "SupplyInfoDlg/Content/ItemTemplate(Clone)#0/Corp").text);
+            Game.Run("click " + Game.Map + "RegionCanvas/许昌");
+            Assert.Null(GameObject.Find(Game.Map + "ArmyDlg"));
+
+            Player.Click(Game.OrderObject(Game.Lord(1).OrderManager.GetOrderByID(15)));
+            Game.Run("click " + Game.Map + "RegionCanvas/许昌", "click " + Game.Map + "ArmyDlg/transBg/船");
+            Assert.Equal("征募兵种和区域类型不匹配！", Game.Warning());
+            Game.Run("click " + Game.Map + "ArmyDlg/transBg/兵");
+            List<Army> atXuchang = Game.Lord(1).ArmyManager.AllArmysOnRegion(112);
+            Assert.Equal(3, atXuchang.Count);
+            Assert.Equal("许昌 : 1/2", Game.Find<Text>(Game.Map + "RecruitInfoDlg/Content/Item(Clone)").text);
+
+            Army footman = atXuchang.First(a => a.Type == 1);
+            Player.Click(Game.ArmyObject(footman));
+            Game.Run("click " + Game.Map + "ArmyDlg/transBg/车");
+            Assert.Equal(0, footman.Status);
+            Assert.Single(Game.Lord(1).ArmyManager.AllArmysOnRegion(112, 3));
+            Assert.Equal(0, Game.Lord(1).OrderManager.GetOrderByID(15).Position);
+
+            Game.Run("click " + Step + "btnFinish");
+            JObject recruit = server.Sent(eMsgHeadDefine.msgRecruitOrder).Single();
+            Assert.Equal(15, recruit.Value<int>("orderid"));
+            List<string> list = JsonConvert.DeserializeObject<List<string>>(recruit.Value<string>("recruitlist"));
+            Assert.Equal(2, list.Count);
+            Assert.StartsWith("0&", list[0]);
+            Assert.EndsWith("&112&112", list[0]);
+            Assert.StartsWith("1&" + footman.Id + "&", list[1]);
+            Assert.Single(server.Sent(eMsgHeadDefine.msgRecruitOrder_End));
+            Assert.Null(GameObject.Find(Game.Map + "RecruitInfoDlg"));
+        }
+    }
+
+    [Fact]
+    public void World_events_are_announced_chosen_recruited_and_supplied()
+    {
+        using (Server server = new Server())
+        {
+            Combat cob = Game.Start(1, server);
+            Game.Sync(
+                Game.Obj(DataType.RoundInfo, 0, new { Rounds = 2 }),
+                Game.Obj(DataType.WorldEvent, 0, new { EventList = new[] { 104, 202, 301 } }),
+                Game.Step(GameStepType.gstWordlEvent));
+            Assert.Equal("第2回合 世界事件", Game.Find<Text>("StartUp/Canvas/WorldEventDlg/txtTitle").text);
+            Assert.Equal("群雄逐鹿", Game.Find<Text>("StartUp/Canvas/WorldEventDlg/Event2/EventName").text);
+            Assert.Equal("铜钱数量", Game.Find<Text>("StartUp/Canvas/WorldEventDlg/Event2/ChangeTitle").text);
+            Assert.Equal("天子诏令", Game.Find<Text>(Game.Map + "UICanvas/WorldEventTipDlg/Event1/EventNames_0").text);
+            Game.Run("click StartUp/Canvas/WorldEventDlg/btnConfirm");
+            Assert.Single(server.Sent(eMsgHeadDefine.msgWorldEventInfo_End));
+
+            Game.Sync(Game.Step(GameStepType.gstWorldEvent1_Select, "{\"eventid\":104}", 2, s: 1, u: 1));
+            Assert.True(GameObject.Find(Game.Map + "UICanvas/WorldEventTipDlg/Event1/ExecutingMarks_0") != null);
+            Assert.Equal("征兵", Game.Find<Text>(Game.Map + "SelectEventDlg/Event2/EventName").text);
+            Assert.Equal("魏   4\n蜀   3\n吴   3", Game.Find<Text>(Game.Map + "SelectEventDlg/Event2/Change").text);
+            Game.Run("click " + Game.Map + "SelectEventDlg/Event2");
+            Assert.Equal(103, server.Sent(eMsgHeadDefine.msgWorldEvent1_Select_End).Single().Value<int>("selectedeventid"));
+
+            Game.Place(1, 103, 1);
+            Game.Sync(Game.Step(GameStepType.gstWorldEventRecruit, "{\"eventid\":103}", 3));
+            Assert.Equal(3, Player.Find(Game.Map + "RecruitInfoDlg/Content").transform.childCount);
+            Game.Run("click " + Game.Map + "RegionCanvas/豫州水域", "click " + Game.Map + "ArmyDlg/transBg/船");
+            Assert.Equal("虎牢 : 0/1", Game.Find<Text>(Game.Map + "RecruitSelectDlg/Panel/Content/Item(Clone)#0/Text").text);
+            Game.Run("click " + Game.Map + "RecruitSelectDlg/Panel/Content/Item(Clone)#0");
+            Assert.Equal(2, Game.Lord(1).ArmyManager.AllArmysOnRegion(202).Count);
+            Assert.Equal(1, cob.DataMgr.RegionMgr.GetRegionByID(103).RecruitmentUsed);
+            Game.Run("click " + Step + "btnFinish");
+            Assert.Single(JsonConvert.DeserializeObject<List<string>>(server.Sent(eMsgHeadDefine.msgWorldEventRecruit).Single().Value<string>("recruitlist")));
+            Assert.Single(server.Sent(eMsgHeadDefine.msgWorldEvent1_End));
+
+            List<Army> atHulao = Game.Lord(1).ArmyManager.AllArmysOnRegion(103);
+            Game.Place(1, 109, 1);
+            Game.Sync(Game.Obj(DataType.Supply, 1, new { Count = 0 }), Game.Step(GameStepType.gstWorldEventCheckSupply, "{\"eventid\":102}", 4));
+            Assert.Equal(RoundState.Reduce, cob.DataMgr.RoundInfoMgr.GetRoundState());
+            Game.Run("click " + Step + "btnFinish");
+            Assert.Equal("不满足要求，请按提示继续裁军！", Game.Warning());
+            Player.Click(Game.ArmyObject(Game.Lord(1).ArmyManager.AllArmysOnRegion(109)[0]));
+            Game.Run("click " + Step + "btnFinish");
+            Assert.Single(Game.Lord(1).ArmyManager.AllArmysOnRegion(109));
+            Assert.Single(server.Sent(eMsgHeadDefine.msgKillArmy));
+            Assert.Equal(2, server.Sent(eMsgHeadDefine.msgWorldEvent1_End, 2).Count);
+        }
+    }
 }
