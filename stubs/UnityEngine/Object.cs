@@ -373,19 +373,25 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>One frame: Start where due, then Update, then the destroys asked for.</summary>
-        internal static void Frame()
+        /// <summary>Start for each live behaviour not started yet, as Unity does before a frame's input and Update.</summary>
+        internal static void StartPending()
         {
             behaviours.RemoveAll(b => b.destroyed);
             foreach (MonoBehaviour b in behaviours.ToArray())
             {
-                if (b.destroyed || !b.enabledState) continue;
-                if (!b.started)
-                {
-                    b.started = true;
-                    Call(b, "Start");
-                }
-                if (!b.destroyed && b.enabledState) Call(b, "Update");
+                if (b.destroyed || !b.enabledState || b.started) continue;
+                b.started = true;
+                Call(b, "Start");
+            }
+        }
+
+        /// <summary>One frame: Start where due, then Update, then the destroys asked for.</summary>
+        internal static void Frame()
+        {
+            StartPending();
+            foreach (MonoBehaviour b in behaviours.ToArray())
+            {
+                if (!b.destroyed && b.enabledState && b.started) Call(b, "Update");
             }
             Object.FlushDestroyed();
         }

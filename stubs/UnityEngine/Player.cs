@@ -64,6 +64,7 @@ namespace UnityEngine
         {
             string[] parts = line.Trim().Split(new[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);
             if (parts.Length == 0) return 0;
+            Lifecycle.StartPending();
             try
             {
                 switch (parts[0])

@@ -84,7 +84,7 @@ public class TurnTests
     }
 
     /// <summary>魏 (army 101 from 洛阳) attacks 蜀 (army 100 at 新野).</summary>
-    static JObject[] Battle(int state = 0, int loser = 0, int weiHero = 0, int shuHero = 0)
+    internal static JObject[] Battle(int state = 0, int loser = 0, int weiHero = 0, int shuHero = 0)
     {
         return new[]
         {

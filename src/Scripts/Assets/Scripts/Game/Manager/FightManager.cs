@@ -19,6 +19,7 @@ public class FightManager
     public void SetFightData(int attackLordId, int defendLordId,
         Region attackRegion, Region defendRegion, OrderInfo attackOrder, List<Army> attackArmyLst)
     {
+        if (FightData.OtherSupData == null) FightData.OtherSupData = new OtherSupportInfo();
         FightData.AttackData = new FightStrengthInfo(attackLordId, attackRegion, defendRegion, attackOrder, attackArmyLst, true);
         Lord defendLord = CombatManager.Instance.Cob.DataMgr.LordMgr.GetLordById(defendLordId);
         Order defendOrderInfo = defendLord.OrderManager.GetDeployedOrder(defendRegion.Id);
