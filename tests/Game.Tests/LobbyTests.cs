@@ -111,6 +111,13 @@ public class LobbyTests
         }
     }
 
+    /// <summary>I create the game 赤壁 from the lobby and enter its room.</summary>
+    static void CreateRoom()
+    {
+        Game.Run("click " + Game.Dlg.Lobby + "CreateGameBtn", "type " + Game.Dlg.Lobby + "CreateDlg/edtGameName 赤壁", "click " + Game.Dlg.Lobby + "CreateDlg/btnCreate");
+        Game.Settle();
+    }
+
     /// <summary>I log in and open the lobby.</summary>
     static void ToLobby(Server server, string data = null)
     {
@@ -127,8 +134,7 @@ public class LobbyTests
         using (RawClient c = new RawClient(server))
         {
             ToLobby(server);
-            Game.Run("click " + Game.Dlg.Lobby + "CreateGameBtn", "type " + Game.Dlg.Lobby + "CreateDlg/edtGameName 赤壁", "click " + Game.Dlg.Lobby + "CreateDlg/btnCreate");
-            Game.Settle();
+            CreateRoom();
             string mine = MsgManager.Instance.Gameid;
             b.Send(eMsgHeadDefine.msgJoinGame, mine, -1, new JObject { ["playername"] = "李四" }, eMsgHeadDefine.msgJoinGame_Return);
             Game.Settle();
@@ -174,8 +180,7 @@ public class LobbyTests
             Assert.True(Active(Game.Dlg.Lobby + "CreateGameBtn"));
             Assert.Equal("2/3", Text(Game.Dlg.Lobby + "Panel/lstGames_0/txtPlayers"));
 
-            Game.Run("click " + Game.Dlg.Lobby + "CreateGameBtn", "type " + Game.Dlg.Lobby + "CreateDlg/edtGameName 赤壁", "click " + Game.Dlg.Lobby + "CreateDlg/btnCreate");
-            Game.Settle();
+            CreateRoom();
             c.Send(eMsgHeadDefine.msgJoinGame, MsgManager.Instance.Gameid, -1, new JObject { ["playername"] = "王五" }, eMsgHeadDefine.msgJoinGame_Return);
             Game.Settle();
             Game.Run("click " + Game.Dlg.Room + "btnCancelGame");
@@ -194,8 +199,7 @@ public class LobbyTests
         using (RawClient c = new RawClient(server))
         {
             ToLobby(server);
-            Game.Run("click " + Game.Dlg.Lobby + "CreateGameBtn", "type " + Game.Dlg.Lobby + "CreateDlg/edtGameName 赤壁", "click " + Game.Dlg.Lobby + "CreateDlg/btnCreate");
-            Game.Settle();
+            CreateRoom();
             string gameid = MsgManager.Instance.Gameid;
             b.Send(eMsgHeadDefine.msgJoinGame, gameid, -1, new JObject { ["playername"] = "李四" }, eMsgHeadDefine.msgJoinGame_Return);
             Game.Run("click " + Game.Dlg.Room + "btnStartGame");
