@@ -159,7 +159,7 @@ namespace UnityEngine
         public static string Show()
         {
             StringBuilder sb = new StringBuilder();
-            ShowLevel(GameObject.roots.ToList(), 0, sb);
+            ShowLevel(GameObject.roots.Select(r => r.transform).ToList(), 0, sb);
             return sb.ToString();
         }
 
@@ -177,11 +177,6 @@ namespace UnityEngine
                     ShowLevel(go.transform.children, depth + 1, sb);
                 }
             }
-        }
-
-        static void ShowLevel(List<GameObject> roots, int depth, StringBuilder sb)
-        {
-            ShowLevel(roots.Select(r => r.transform).ToList(), depth, sb);
         }
 
         static string State(Component c)
