@@ -129,6 +129,11 @@ public class CombatTests
         Assert.Equal(112, atXuchang[1].Position);
         Assert.Equal(1, cob.DataMgr.RegionMgr.GetRegionByID(103).OccupiedLordId);
         Assert.Equal(new[] { 112, 103, 1, 0, atXuchang[0].Id }, OperateManager.Instance.GetLastOperate().paras);
+
+        Player.Click(Game.ArmyObject(atXuchang[1]));
+        Game.Run("click " + Game.Map + "RegionCanvas/洛阳");
+        Assert.Equal(109, atXuchang[1].Position);
+        Assert.Equal("knight_wei", Game.ArmyObject(atXuchang[1]).GetComponent<Image>().sprite.name);
     }
 
     [Fact]

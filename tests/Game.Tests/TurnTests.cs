@@ -33,6 +33,8 @@ public class TurnTests
             Assert.Empty(server.Sent(eMsgHeadDefine.msgDeployStep_End, 0));
 
             Game.Run("click " + Game.Map + "RegionCanvas/许昌", "click " + Orders + "行军+1", "click " + Game.Map + "RegionCanvas/洛阳", "click " + Orders + "防御1");
+            Game.Run("click " + Game.Map + "RegionCanvas/洛阳", "click " + Orders + "支援1", "click " + Step + "btnRevoke");
+            Assert.Equal(109, Game.Lord(1).OrderManager.GetOrderByID(4).Position);
             Game.Run("click " + Step + "btnFinish");
             Assert.Equal(new Dictionary<int, int> { { 3, 112 }, { 4, 109 } },
                 JsonConvert.DeserializeObject<Dictionary<int, int>>(server.Sent(eMsgHeadDefine.msgDeployOrder).Single().Value<string>("orderdic")));
@@ -112,6 +114,7 @@ public class TurnTests
             Game.Sync(With(Battle(), Game.Step(GameStepType.gstSelectWarrior, u: 1, syncType: DataSyncType.Add)));
             Assert.Equal("第1回合：请选择出战的武将", Game.Find<Text>(Step + "txtInfo").text);
             Assert.Equal("新野之战", Game.Find<Text>(Game.Map + "HeroDlg/FightInfo/CombatName").text);
+            Assert.Equal("蜀", Game.Find<Text>(Game.Map + "HeroDlg/FightInfo/EnemyHouseName").text);
             Game.Run("click " + Game.Map + "HeroDlg/FightButton");
             Assert.Equal("请选择出战武将！", Game.Warning());
             Game.Run("click " + Game.Map + "HeroDlg/MyHeroOb/MyActiveHeroParent/HeroTemplateObj(Clone)#1/SelectButton", "click " + Game.Map + "HeroDlg/FightButton");

@@ -2114,6 +2114,11 @@ public class CombatManager
             lord.OrderManager.ModifyOrderUseCnt--;
 
             Cob.Modify(lord, order.Position, srcOrderId);
+            if (Cob.DataMgr.RoundInfoMgr.GetRoundState() == RoundState.Deploy)
+            {
+                lord.OrderManager.recordLst.Remove(order);
+                lord.OrderManager.recordLst.Add(lord.OrderManager.GetOrderByID(srcOrderId));
+            }
         }
     }
 

@@ -234,6 +234,7 @@ public class FightData : IDataObject
         }
         JObject json = Newton_JsonHelper.ParseJson(fsStr);
         info.LordId = int.Parse(json["Lord"].ToString());
+        info.HouseName = Lord.GetLordNameByid(info.LordId);
         info.ArmyStrength = int.Parse(json["ArmyStrength"].ToString());
         info.OrderStrength = int.Parse(json["OrderStrength"].ToString());
         info.LandSupportStrength = int.Parse(json["LandSupportStrength"].ToString());

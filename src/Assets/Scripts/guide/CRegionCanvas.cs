@@ -683,7 +683,9 @@ public class CRegionCanvas : CObject {
         List<Army> allArmy = CombatManager.Instance.Cob.DataMgr.GetArmyManager(fromLordId).AllArmysOnRegion(fromReg.Id);
         CFCob.ArmyCanvas.RefreshArmyStatus(allArmy);
 
+        List<Army> marched = new List<Army>(marchLst);
         marchLst.Clear();
+        CFCob.ArmyCanvas.RefreshArmyStatus(marched);
 
         bool hasMoneying = false;
         //临时处理 丧失控制权
