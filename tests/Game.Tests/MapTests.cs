@@ -119,6 +119,7 @@ public class MapTests
         {
             Combat cob = Game.Start(1, server);
             Game.Sync(TurnTests.Battle());
+            for (int i = 0; i < 30; i++) MsgManager.Instance.SendMessage(eMsgHeadDefine.msgGetMyTurnGameCount, string.Empty);
             Game.Run("key LeftAlt+H");
             string hook = "StartUp/Canvas/HookDlg/";
             string[] dumps = { "btnReadLord", "btnReadRegion", "btnReadArmy", "btnReadPower", "btnReadMessage", "btnReadOrder", "btnReadFightInfo" };
@@ -126,6 +127,8 @@ public class MapTests
             Assert.Contains("player2", outs[0]);
             Assert.Contains("许昌", outs[1]);
             Assert.Contains("msgtype", outs[4]);
+            string[] entries = System.Text.RegularExpressions.Regex.Split(outs[4], @"\n\[\d");
+            Assert.All(entries.Take(entries.Length - 1).Where(e => e != ""), e => Assert.EndsWith("}", e));
             Assert.Contains("新野", outs[6]);
             Assert.All(outs, o => Assert.DoesNotContain("Object reference", o));
             Game.Run("click " + hook + "btnModifyOccupy", "type " + hook + "transModifyPanel/edtRegionid 113", "type " + hook + "transModifyPanel/edtLordid 3", "click " + hook + "transModifyPanel/btnOK");

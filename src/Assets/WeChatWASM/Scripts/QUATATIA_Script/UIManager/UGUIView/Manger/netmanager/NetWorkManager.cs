@@ -119,7 +119,7 @@ namespace Net_Client
             {
                 if (AllMessage.Length >= 4000)
                 {
-                    AllMessage = AllMessage.Substring(3900, AllMessage.Length - 3900 - 1);
+                    AllMessage = AllMessage.Substring(3900);
                 }
                 string logType;
                 if (type == 0)
