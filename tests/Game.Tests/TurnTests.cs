@@ -358,6 +358,7 @@ public class TurnTests
                 Game.Obj(DataType.WorldEvent, 0, new { EventList = new[] { 104, 202, 301 } }),
                 Game.Step(GameStepType.gstWordlEvent));
             Assert.Equal("第2回合 世界事件", Game.Find<Text>("StartUp/Canvas/WorldEventDlg/txtTitle").text);
+            Assert.Equal("皇权第一名选择：补给/征兵/风平浪静", Game.Find<Text>("StartUp/Canvas/WorldEventDlg/Event1/Desc").text);
             Assert.Equal("群雄逐鹿", Game.Find<Text>("StartUp/Canvas/WorldEventDlg/Event2/EventName").text);
             Assert.Equal("铜钱数量", Game.Find<Text>("StartUp/Canvas/WorldEventDlg/Event2/ChangeTitle").text);
             Assert.Equal("天子诏令", Game.Find<Text>(Game.Map + "UICanvas/WorldEventTipDlg/Event1/EventNames_0").text);
@@ -393,6 +394,7 @@ public class TurnTests
             Game.Run("click " + Step + "btnFinish");
             Assert.Single(Game.Lord(1).ArmyManager.AllArmysOnRegion(109));
             Assert.Single(server.Sent(eMsgHeadDefine.msgKillArmy));
+            Assert.Equal("第2回合：等待裁军", Game.Find<Text>(Step + "txtInfo").text);
             Assert.Equal(2, server.Sent(eMsgHeadDefine.msgWorldEvent1_End, 2).Count);
         }
     }

@@ -42,12 +42,13 @@ public class StepInfoManager
         this.onFinish = onFinish;
         this.lords = lords;
         this.onSelectLord = onSelectLord;
+        autoClose = false; // 完成回调中显示的新提示不随回调关闭
         string text = string.Format(ConfigMgr.Instance.GetLanguageStr(infoId), rounds, lordNames);
         InfoDlg.SetInfo(text, onRevoke != null, onFinish != null, lords);
     }
 
     /// <summary>
-    /// 完成回调中调用 SetAutoClose(false) 可让提示框在回调后不关闭
+    /// 完成回调中调用 SetAutoClose(false) 或显示新提示，可让提示框在回调后不关闭
     /// </summary>
     public void SetAutoClose(bool autoClose)
     {
