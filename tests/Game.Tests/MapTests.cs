@@ -95,6 +95,8 @@ public class MapTests
         Assert.True(GameObject.Find(Game.Map + "LordInfoDlgEx2/StarImg1") != null);
         Assert.True(GameObject.Find(Game.Map + "LordInfoDlg/Warrior1/GrayImg") != null);
         Assert.Null(GameObject.Find(Game.Map + "LordInfoDlg/Warrior2/GrayImg"));
+        Game.Run("click " + Game.Map + "PowerDlg/btnTrigger");
+        Assert.Equal(new[] { "icon-wei", "icon-wu", "icon-shu" }, new[] { "30", "31", "32" }.Select(i => Game.Find<Image>(Items + i + "/icon").sprite.name));
 
         Game.Run("click " + Game.Map + "LordInfoDlg/BookImg");
         Assert.Equal("策略", Game.Find<Text>("StartUp/Canvas/MiddleTipDlg/txtTitle").text);
