@@ -156,7 +156,7 @@ public class DataModelTests
     }
 
     [Fact]
-    public void Messages_of_another_game_are_dropped()
+    public void Messages_of_another_game_are_dropped_and_an_unheard_test_ask_or_a_broken_error_holds_up_nothing()
     {
         Game.Start();
         MsgData msg = new MsgData();
@@ -164,6 +164,18 @@ public class DataModelTests
         msg.head.msgtype = (int)eMsgHeadDefine.msgDataSync;
         MsgManager.Instance.MsgIsComing(msg.ToJson());
         MsgManager.Instance.MsgIsComing("not json");
+        Assert.Null(MsgManager.Instance.ReadMsg());
+
+        foreach (int type in new[] { (int)eMsgHeadDefine.TestAsk, 999 })
+        {
+            msg = new MsgData();
+            msg.head.gameid = "g1";
+            msg.head.msgtype = type;
+            msg.body = "{\"fromrequest\":\"1\"}";
+            MsgManager.Instance.MsgIsComing(msg.ToJson());
+        }
+        Game.Sync(Game.Obj(DataType.Region, 0, new { Id = 113, OccupiedLordId = 2 }));
+        Assert.Equal(2, CombatManager.Instance.Cob.DataMgr.RegionMgr.GetRegionByID(113).OccupiedLordId);
         Assert.Null(MsgManager.Instance.ReadMsg());
     }
 

@@ -55,8 +55,9 @@ public class NetworkTests
             Assert.True(received.TryTake(out string second, 5000));
             Assert.Equal("第二", second);
 
-            peer.Close();
+            peer.GetStream().Write(BitConverter.GetBytes(IPAddress.HostToNetworkOrder(-1)), 0, 4);
             Assert.True(closed.Wait(5000));
+            peer.Close();
         }
         server.Stop();
 

@@ -104,7 +104,7 @@ namespace Base.Network
                     }
                 }
             }
-            catch (Exception e) when (e is IOException || e is ObjectDisposedException || e is SocketException)
+            catch (Exception e) when (e is IOException || e is ObjectDisposedException || e is SocketException || e is OverflowException || e is OutOfMemoryException)
             {
             }
             Close();

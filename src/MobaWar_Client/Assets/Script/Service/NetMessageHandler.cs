@@ -36,8 +36,8 @@ public class NetMessageHandler : MonoBehaviour
                 {
                     if (data.head.msgtype == 999)
                     {
-                        MsgManager.Instance.PopUpMsg();
                         HandleErrorMsg(data);
+                        MsgManager.Instance.PopUpMsg();
                         return;
                     }
                     MsgManager.MsgListener listener = MsgManager.Instance.GetListener((eMsgHeadDefine)data.head.msgtype);
@@ -49,6 +49,7 @@ public class NetMessageHandler : MonoBehaviour
                     {
                         if (data.head.msgtype == (int)eMsgHeadDefine.TestAsk)
                         {
+                            MsgManager.Instance.PopUpMsg();
                             return;
                         }
                     }

@@ -108,9 +108,12 @@ namespace Net_Message
 
         public MsgData ReadMsg()
         {
-            if (ReceiveQueue.Count > 0)
+            lock (Lock_obj)
             {
-                return ReceiveQueue.Peek();
+                if (ReceiveQueue.Count > 0)
+                {
+                    return ReceiveQueue.Peek();
+                }
             }
             return null;
         }
@@ -260,7 +263,7 @@ namespace Net_Message
                 string strhead = jo["head"].ToString();
                 head = JsonConvert.DeserializeObject<MsgHeader>(strhead);
                 body = jo["body"].ToString();
-
+                Code = true;
             }
             originaljson = json;
             return Code;
