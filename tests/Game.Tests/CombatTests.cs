@@ -54,9 +54,9 @@ public class CombatTests
         Game.Sync(
             Game.Obj(DataType.Lord, 0, new { LordID = 1, UserName = "a", LordType = 1 }),
             Game.Obj(DataType.Lord, 0, new { LordID = 2, UserName = "b", LordType = 2 }),
+            Game.Obj(DataType.Army, 2, new { Id = 100, Type = 1, Position = 110, Status = 1 }),
             Game.Obj(DataType.Lord, 0, new { LordID = 3, UserName = "c", LordType = 3 }),
             Game.Obj(DataType.Region, 0, new { Id = 110, OccupiedLordId = 2, OccupiedType = 1, RecruitmentUsed = 0 }),
-            Game.Obj(DataType.Army, 2, new { Id = 100, Type = 1, Position = 110, Status = 1 }),
             Game.Obj(DataType.Order, 3, new { Id = 4, Position = 125, Available = false }),
             Game.Obj(DataType.Money, 2, new { Count = 9 }),
             Game.Obj(DataType.Power, 0, new { PowerType = 1, Sequence = new[] { 3, 2, 1 } }),

@@ -53,8 +53,11 @@ public class TurnTests
         using (Server server = new Server())
         {
             Game.Start(1, server);
-            Game.Sync(Order(1, 2, 112), Order(1, 4, 109), Game.Step(GameStepType.gstModifyOrder));
-            Game.Run("click " + Game.Map + "RegionCanvas/许昌", "click " + Orders + "征税1");
+            Game.Sync(Order(1, 2, 112), Order(1, 4, 109), Order(1, 10, 202), Game.Step(GameStepType.gstModifyOrder));
+            Game.Run("click " + Game.Map + "RegionCanvas/豫州水域", "click " + Orders + "征税1");
+            Assert.Equal("征税指令不能部署在水域", Game.Warning());
+            Assert.Equal(10, Game.Lord(1).OrderManager.GetDeployedOrder(202).Id);
+            Game.Run("click " + Orders + "CloseBtn", "click " + Game.Map + "RegionCanvas/许昌", "click " + Orders + "征税1");
             Assert.Equal(112, Game.Lord(1).OrderManager.GetOrderByID(13).Position);
             Assert.Equal(0, Game.Lord(1).OrderManager.GetOrderByID(2).Position);
             Game.Run("click " + Game.Map + "RegionCanvas/洛阳");
@@ -158,6 +161,7 @@ public class TurnTests
             Assert.Equal("第1回合：等待蜀撤退", Game.Find<Text>(Step + "txtInfo").text);
             Game.Run("click " + Game.Map + "PopMsgDlg/transContainer/OriginalMsgItem(Clone)/btnIcon");
             Assert.Equal("<color=#F2BF1A>魏</color>赢得了新野之战", Game.Find<Text>(Game.Map + "PopMsgDlg/transContainer/OriginalMsgItem(Clone)/goPop/txtHint").text);
+            Assert.Equal(1, Game.Find<HeroDlg>(Game.Map + "HeroDlg").FightData.AttackData.BeforeFightStrength);
         }
     }
 

@@ -174,6 +174,7 @@ public class FightData : IDataObject
             ArmyKillLst = new List<Army>(ArmyKillLst.ToArray()),
             AttackData = AttackData.Clone(),
             DefendData = DefendData.Clone(),
+            OtherSupData = OtherSupData,
         };
     }
 

@@ -222,6 +222,7 @@ public class FightStrengthInfo
             skillAddSword = skillAddSword,
             skillAddShield = skillAddShield,
             skillAddStrength = skillAddStrength,
+            BeforeFightStrength = BeforeFightStrength,
         };
     }
 }

@@ -21,7 +21,7 @@ public class CArmyCanvas : CObject
     SpriteAtlas spriteAtlas;
     GameObject armyPrefab;
     List<CArmy> cArmyLst;
-    Dictionary<Army, CArmy> cArmyDic;
+    Dictionary<Army, CArmy> cArmyDic = new Dictionary<Army, CArmy>();
     Dictionary<CArmy, int> cArmyLordDic;                                      
     #endregion
     #region interface
@@ -63,11 +63,11 @@ public class CArmyCanvas : CObject
                     cArmy.SetData(army);
                     cArmy.onClick = (eventData) => OnArmyClick(eventData, cArmy);
 
-                    RefreshArmyStatus(cArmy);
-
                     cArmyLst.Add(cArmy);
                     cArmyDic.Add(army, cArmy);
                     cArmyLordDic.Add(cArmy, lord.LordID);
+
+                    RefreshArmyStatus(cArmy);
                 }
             }
         }

@@ -258,6 +258,10 @@ public class OrderDlg : MonoBehaviour
         {
             return "征兵指令必须放在州或郡！";
         }
+        if(newOrder.Type == 5 && regionInfo.Type == 2)
+        {
+            return "征税指令不能部署在水域";
+        }
         return string.Empty;
     }
 
