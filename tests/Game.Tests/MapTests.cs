@@ -157,6 +157,29 @@ public class MapTests
     }
 
     [Fact]
+    public void The_rank_display_records_each_lords_place_on_the_three_tracks()
+    {
+        Game.LoadScene();
+        GameObject dlg = new GameObject("PowerRankDlg"), pos = new GameObject("Pos");
+        new GameObject("Icon").transform.SetParent(dlg.transform);
+        for (int i = 0; i < 9; i++)
+        {
+            new GameObject((i / 3).ToString() + i % 3).transform.SetParent(pos.transform);
+        }
+        PowerRankDlg rank = dlg.AddComponent<PowerRankDlg>();
+        rank.heraldry = new[] { new GameObject("h1"), new GameObject("h2"), new GameObject("h3") };
+        Player.Frame();
+        Assert.Equal(0, rank.GetRank(2, 0));
+        Assert.Equal(1, rank.GetRank(1, 0));
+        Assert.Equal(2, rank.GetRank(1, 1));
+        Assert.Equal(2, rank.GetRank(2, 2));
+        Assert.Equal(0, rank.CompareRank(2, 1, 0));
+        Object.Destroy(dlg);
+        Object.Destroy(pos);
+        foreach (GameObject h in rank.heraldry) Object.Destroy(h);
+    }
+
+    [Fact]
     public void Hero_skills_run_on_a_fight_set_up_by_the_fight_manager()
     {
         Combat cob = Game.Start(1);

@@ -53,6 +53,7 @@ public class StartUp : MonoBehaviour
     private void OnDestroy()
     {
         Instance = null;
+        Application.logMessageReceived -= LogHelper.LogFromUnity;
         Net_Client.NetManager.Instance.Destroy();
         MsgManager.Instance.Destroy();
     }

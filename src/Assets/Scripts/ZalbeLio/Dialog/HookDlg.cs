@@ -166,11 +166,11 @@ public class HookDlg : MonoBehaviour
         {
             if (endwithreturn)
             {
-                buildstr = string.Format("{0}={1}\n", i, lst[i]);
+                buildstr += string.Format("{0}={1}\n", i, lst[i]);
             }
             else
             {
-                buildstr = string.Format("{0}={1}", i, lst[i]);
+                buildstr += string.Format("{0}={1}", i, lst[i]);
             }
 
             for (; level > 0; level--)

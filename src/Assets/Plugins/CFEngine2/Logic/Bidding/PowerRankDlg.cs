@@ -96,6 +96,7 @@ public class PowerRankDlg : MonoBehaviour {
             }
         }
 
+        RecordRank(type);
         ShowRank();
     }
 

@@ -160,7 +160,7 @@ public class WinnerManager
     private int CompareCrownPower(List<int> lordlst)
     {
         if (lordlst.Count == 1) return lordlst[0];
-        int minvalue = -999;
+        int minvalue = 999;
         int powervalue = 0;
         int curlord = 0;
         for (int i = 0; i < lordlst.Count; i++)
