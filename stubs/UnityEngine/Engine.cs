@@ -112,12 +112,19 @@ namespace UnityEngine
     /// <summary>Art is a blank placeholder carrying its name.</summary>
     public class Sprite : Object
     {
-        public Sprite(string name) { this.name = name; }
+        internal Sprite(string name) { this.name = name; }
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) { return new Sprite(texture.name); }
     }
 
     public class Texture : Object
     {
         public Texture(string name) { this.name = name; }
+    }
+
+    public class Texture2D : Texture
+    {
+        public static readonly Texture2D whiteTexture = new Texture2D("white");
+        Texture2D(string name) : base(name) { }
     }
 
     public class AnimationCurve { }

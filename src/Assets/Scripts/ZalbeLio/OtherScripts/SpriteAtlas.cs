@@ -13,7 +13,8 @@ public class SpriteAtlas : MonoBehaviour
         Sprite sp = Sprites.Find(s => s.name == name);
         if (sp == null)
         {
-            sp = new Sprite(name);
+            sp = Sprite.Create(Texture2D.whiteTexture, new Rect(0, 0, 4, 4), Vector2.zero);
+            sp.name = name;
             Sprites.Add(sp);
         }
         return sp;
