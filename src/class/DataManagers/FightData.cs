@@ -185,8 +185,7 @@ public class FightData : IDataObject
         usePowerLordId = int.Parse(json["usePowerLordId"].ToString());
         Loser = int.Parse(json["Loser"].ToString());
         state = int.Parse(json["state"].ToString());
-        string armyShuliLst = json["ArmyKillLst"].ToString();
-        ArmyKillLst = GetArmyLst(Loser, armyShuliLst);
+        ArmyKillLst = GetArmyLst(Loser, json["ArmyKillLst"].ToString());
         AttackData = ParseFightStrength(AttackData, json["AttackData"].ToString());
         DefendData = ParseFightStrength(DefendData, json["DefendData"].ToString());
         OtherSupData = ParseOtherSupportInfo(OtherSupData, json["OtherSupData"].ToString());
@@ -241,7 +240,7 @@ public class FightData : IDataObject
         info.LandSupportStrength = int.Parse(json["LandSupportStrength"].ToString());
         info.SeaSupportStrength = int.Parse(json["SeaSupportStrength"].ToString());
         info.OtherSupport = int.Parse(json["OtherSupport"].ToString());
-        info.attack = int.Parse(json["attack"].ToString()) == 1 ? true : false;
+        info.attack = int.Parse(json["attack"].ToString()) == 1;
         info.AttackRegion = CombatManager.Instance.Cob.DataMgr.RegionMgr.GetRegionByID(int.Parse(json["AttackRegion"].ToString()));
         info.DefendRegion = CombatManager.Instance.Cob.DataMgr.RegionMgr.GetRegionByID(int.Parse(json["DefendRegion"].ToString()));
         info.ArmyLst = GetArmyLst(info.LordId, json["ArmyLst"].ToString());

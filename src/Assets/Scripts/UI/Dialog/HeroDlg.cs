@@ -115,7 +115,7 @@ public class HeroDlg : MonoBehaviour
         FightInfo.ShowHeroInfo(enemyHero, false);
         if (myFight)
         {
-            hasFight = myHero == null ? false : true;
+            hasFight = myHero != null;
             SelectHero = myHero != null ? myHero : SelectHero;            
         }
         else
@@ -224,8 +224,7 @@ public class HeroDlg : MonoBehaviour
         tempObject.transform.parent = this.transform;
         GameObjectUtil.Normalize(tempObject.transform);
 
-        HeroTemplate temp = tempObject.GetComponent<HeroTemplate>();
-        return temp;
+        return tempObject.GetComponent<HeroTemplate>();
     }
 
     /// <summary>

@@ -64,7 +64,7 @@ public class MoveCamera : MonoBehaviour
         mapTopPos = mapTopPoint.transform.position;
         mapBottomPos = mapBottomPoint.transform.position;
 
-        float tmpAspectRatio = (float)Screen.width / (float)Screen.height;
+        float tmpAspectRatio = (float)Screen.width / Screen.height;
         cameraMaxSize = (mapRightPos.x - mapLeftPos.x) / tmpAspectRatio * 0.5f;
 
         float camSizeTmp = Mathf.Clamp(moveCamera.orthographicSize, cameraMinSize, cameraMaxSize);
@@ -176,12 +176,11 @@ public class MoveCamera : MonoBehaviour
     // 计算摄像头的坐标位置
     Bounds OrthographicBounds(Camera camera)
     {
-        float tmpAspectRatio = (float)Screen.width / (float)Screen.height;
+        float tmpAspectRatio = (float)Screen.width / Screen.height;
         float tmpCameraHeight = camera.orthographicSize * 2;
-        Bounds tmpBounds = new Bounds(
+        return new Bounds(
             camera.transform.position,
             new Vector3(tmpCameraHeight * tmpAspectRatio, tmpCameraHeight, 0));
-        return tmpBounds;
     }
 
 

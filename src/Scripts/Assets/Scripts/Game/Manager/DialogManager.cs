@@ -86,8 +86,7 @@ public class DialogManager
         RectTransform rtDlg = goDlg.GetComponent<RectTransform>();
         rtDlg.anchoredPosition = Vector2.zero;
         rtDlg.sizeDelta = Vector2.zero;
-        IDialog comDlg = goDlg.GetComponent<IDialog>();
-        return comDlg;
+        return goDlg.GetComponent<IDialog>();
 
     }
 }

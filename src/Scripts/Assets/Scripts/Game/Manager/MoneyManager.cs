@@ -45,7 +45,7 @@ public class MoneyManager
         RegionInfo reg = ConfigMgr.Instance.GetRegion(regionId);
         if (reg != null)
         {
-            if (reg.Type != (int)RegionType.Conflagration)
+            if (reg.Type != RegionType.Conflagration)
             {
                 AddMoney((int)MoneyGainType.OccupyTax);
                 GainOnRegion(regionId);
@@ -113,7 +113,7 @@ public class MoneyManager
 
     public void AddMoney(int num)
     {
-        bool isAdd = num > 0 ? (Money.Count >= MoneyLimit ? false : true) : false;
+        bool isAdd = num > 0 && Money.Count < MoneyLimit;
         Money.Count += num;
         if (Money.Count > MoneyLimit)
         {

@@ -24,7 +24,7 @@ public class PopMsgDlg : MonoBehaviour
 
     public PopMsgItemDlg CreateItem(IPopMsg popMsg)
     {
-        GameObject go = Instantiate(OriginalMsgItem, Vector3.zero, Quaternion.identity) as GameObject;
+        GameObject go = Instantiate(OriginalMsgItem, Vector3.zero, Quaternion.identity);
         go.transform.SetParent(transform);
         GameObjectUtil.Normalize(go.transform);
         go.transform.localPosition = new Vector3(0, GetComponent<RectTransform>().rect.height / 2, 0);

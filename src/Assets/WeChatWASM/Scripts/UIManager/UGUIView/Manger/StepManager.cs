@@ -77,7 +77,7 @@ public class StepProgressManager
 
     public bool IsANewStep()
     {
-        return Step.Status == 0 ? true : false;
+        return Step.Status == 0;
     }
 
     public int GetFirstUnDoneLord()
