@@ -156,12 +156,12 @@ public class LordInfoDlg : MonoBehaviour
             return;
         }
         playerNameTxt.text = data.UserName;
-        stateCntTxt.text = CombatManager.Instance.Cob.DataMgr.RegionMgr.GetOccupyCitys(data.LordID,(int)eCityType.Metro).Count.ToString();
-        countyCntTxt.text =  CombatManager.Instance.Cob.DataMgr.RegionMgr.GetOccupyCitys(data.LordID, (int)eCityType.City).Count.ToString();
+        stateCntTxt.text = CombatManager.Instance.Cob.DataMgr.RegionMgr.GetOccupyCitys(data.LordID,CityType.State).Count.ToString();
+        countyCntTxt.text =  CombatManager.Instance.Cob.DataMgr.RegionMgr.GetOccupyCitys(data.LordID, CityType.County).Count.ToString();
         moneyCntTxt.text = data.MoneyManager.GetMoneyCount().ToString();
         supplyCNtTxt.text = data.SupplyManager.GetSupplyCount().ToString();
 
-        string spName = data.LordID ==(int)eLordType.eltLordofWei?"icon-wei":(data.LordID==(int)eLordType.eltLordofShu?"icon-shu":"icon-wu" );
+        string spName = data.LordID ==(int)eLordType.eltWei?"icon-wei":(data.LordID==(int)eLordType.eltShu?"icon-shu":"icon-wu" );
         lordImg.sprite = this.resourceAtlas.GetSprite(spName); 
         int sealLordId = CombatManager.Instance.Cob.DataMgr.PowerMgr.GetMaxPowerLord(ePowerType.eptCrown);
         int tigerLordId = CombatManager.Instance.Cob.DataMgr.PowerMgr.GetMaxPowerLord(ePowerType.eptMilitary);
@@ -181,8 +181,8 @@ public class LordInfoDlg : MonoBehaviour
     }
     void RefreshCity()
     {
-        List<Region> statelst=CombatManager.Instance.Cob.DataMgr.RegionMgr.GetOccupyCitys(this.lordId, (int)eCityType.Metro);
-        List<Region> countylst= CombatManager.Instance.Cob.DataMgr.RegionMgr.GetOccupyCitys(this.lordId, (int)eCityType.City);
+        List<Region> statelst=CombatManager.Instance.Cob.DataMgr.RegionMgr.GetOccupyCitys(this.lordId, CityType.State);
+        List<Region> countylst= CombatManager.Instance.Cob.DataMgr.RegionMgr.GetOccupyCitys(this.lordId, CityType.County);
         stateCntTxt.text = statelst.Count.ToString();
         countyCntTxt.text = countylst.Count.ToString();
     }

@@ -102,7 +102,7 @@ public class CombatTests
         Player.Click(Game.OrderObject(tax));
         Assert.Equal(0, raid.Position);
         Assert.Equal(0, tax.Position);
-        Assert.Equal((int)eOperateType.es_Strike, OperateManager.Instance.GetLastOperate().type);
+        Assert.Equal(OperateType.StrikeOrder, OperateManager.Instance.GetLastOperate().type);
         Assert.Equal(new[] { 7, 112, 13, 113 }, OperateManager.Instance.GetLastOperate().paras);
     }
 

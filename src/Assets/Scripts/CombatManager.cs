@@ -126,56 +126,56 @@ public class CombatManager
     {
         switch(syncOb.DataType)
         {
-            case (int)eDataType.edtLord:
+            case DataType.Lord:
                 OnLordDataChanged(syncOb);
                 break;
-            case (int)eDataType.edtRoundInfo:
+            case DataType.RoundInfo:
                 OnRoundInfoChanged(syncOb);
                 break;
-            case (int)eDataType.edtRegion:
+            case DataType.Region:
                 OnRegionDataChanged(syncOb);
                 break;
 
-            case (int)eDataType.edtOrder:
+            case DataType.Order:
                 OnOrderDataChanged(syncOb);
                 break;
 
-            case (int)eDataType.edtArmy:
+            case DataType.Army:
                 OnArmyDataChanged(syncOb);
                 break;
 
-            case (int)eDataType.edtHero:
+            case DataType.Hero:
                 OnHeroDataChanged(syncOb);
                 break;
 
-            case (int)eDataType.edtPower:
+            case DataType.Power:
                 OnPowerDataChanged(syncOb);
                 break;
 
-            case (int)eDataType.edtSupply:
+            case DataType.Supply:
                 OnSupplyDataChanged(syncOb);
                 break;
 
-            case (int)eDataType.edtMoney:
+            case DataType.Money:
                 OnMoneyDataChanged(syncOb);
                 break;
-            case (int)eDataType.edtWorldEvent:
+            case DataType.WorldEvent:
                 OnWorldEventDataChanged(syncOb);
                 break;
 
-            case (int)eDataType.edtFight:
+            case DataType.FightData:
                 OnFightDataChanged(syncOb);
                 break;
 
-            case (int)eDataType.edtStepProgress:
+            case DataType.StepProgress:
                 OnStepDataChanged(syncOb);
                 break;
 
-            case (int)eDataType.edtBiddingPrice:
+            case DataType.BiddingPrice:
                 OnBiddingPriceDataChanged(syncOb);
                 break;
 
-            case (int)eDataType.edtCityCount:
+            case DataType.City:
                 OnCityCountDataChanged(syncOb);
                 break;
             default:
@@ -325,7 +325,7 @@ public class CombatManager
         Lord lord = Cob.DataMgr.LordMgr.GetLordById(lordId);
         int syncType = syncOb.SyncType;
 
-        bool initState = (syncType == (int)eSyncType.est_AddObj);
+        bool initState = (syncType == DataSyncType.Add);
 
         StepProgress stepProcess = Cob.DataMgr.StepProgressMgr.Step;
         GameStepType oldStepType = stepProcess.steptype;
@@ -520,7 +520,7 @@ public class CombatManager
     {
         BiddingPrice biddingPrice = (BiddingPrice)syncOb.obj;
         Cob.DataMgr.BiddingMgr.GetBiddingPrice(biddingPrice.PowerType).CopyFrom(biddingPrice);
-        if(syncOb.SyncType == (int)eSyncType.est_AddObj)
+        if(syncOb.SyncType == DataSyncType.Add)
         {
             return;
         }
@@ -967,7 +967,7 @@ public class CombatManager
             CFCob.OpenBiddingDlg();
         }
 
-        if (dst == (int)eSyncType.est_AddObj)
+        if (dst == DataSyncType.Add)
         {
             CFCob.biddingDlg.ReFillDlg(Cob.DataMgr.BiddingMgr, ePowerType.eptCrown);
         }
@@ -989,7 +989,7 @@ public class CombatManager
             CFCob.OpenBiddingDlg();
         }
 
-        if (dst == (int)eSyncType.est_AddObj)
+        if (dst == DataSyncType.Add)
         {
             CFCob.biddingDlg.ReFillDlg(Cob.DataMgr.BiddingMgr, ePowerType.eptMilitary);
         }
@@ -1013,7 +1013,7 @@ public class CombatManager
             CFCob.OpenBiddingDlg();
         }
 
-        if (dst == (int)eSyncType.est_AddObj)
+        if (dst == DataSyncType.Add)
         {
             CFCob.biddingDlg.ReFillDlg(Cob.DataMgr.BiddingMgr, ePowerType.eptStrategy);
         }
@@ -1038,7 +1038,7 @@ public class CombatManager
         }
 
         ePowerType powerType = (ePowerType)int.Parse(Cob.DataMgr.StepProgressMgr.Step.Parameters);
-        if (dst == (int)eSyncType.est_AddObj)
+        if (dst == DataSyncType.Add)
         {
             CFCob.biddingDlg.ReFillDlg(Cob.DataMgr.BiddingMgr, powerType);
         }
@@ -1060,7 +1060,7 @@ public class CombatManager
         }
 
         ePowerType powerType = (ePowerType)int.Parse(Cob.DataMgr.StepProgressMgr.Step.Parameters);
-        if (dst == (int)eSyncType.est_AddObj)
+        if (dst == DataSyncType.Add)
         {
             CFCob.biddingDlg.ReFillDlg(Cob.DataMgr.BiddingMgr, powerType);
         }
@@ -1373,7 +1373,7 @@ public class CombatManager
         if (null != op)
         {
             //修改指令
-            if(op.type == (int)eOperateType.es_Modify)
+            if(op.type == OperateType.ModifyOrder)
             {
                 int srcOrderId = op.paras[1];
                 int regionId = lord.OrderManager.GetOrderByID(srcOrderId).Position;
@@ -1384,7 +1384,7 @@ public class CombatManager
                 MsgManager.Instance.BroadcastMessage(eMsgHeadDefine.msgModifyOrder, jo.ToString());
             }
             //覆盖指令
-            else if(op.type == (int)eOperateType.es_Deploy)
+            else if(op.type == OperateType.DeployOrder)
             {
                 Dictionary<int, int> curRecordDic = new Dictionary<int, int>();
 
@@ -1405,7 +1405,7 @@ public class CombatManager
                 MsgManager.Instance.BroadcastMessage(eMsgHeadDefine.msgDeployOrder, jo.ToString());
             }
             //取消指令
-            else if(op.type == (int)eOperateType.es_Remove)
+            else if(op.type == OperateType.RemoveOrder)
             {
                 int orderId = op.paras[0];
 
@@ -1439,7 +1439,7 @@ public class CombatManager
         {
             //没有操作的情况
             //检测是否有“突袭指令”
-            List<Order> orders = lord.OrderManager.GetDeployedOrders((int)eOrderType.eot_Strike);
+            List<Order> orders = lord.OrderManager.GetDeployedOrders(OrderType.Strike);
             if (orders.Count > 0)
             {
                 WarningManager.Instance.WarningTip("必须结算一个突袭指令");
@@ -1448,7 +1448,7 @@ public class CombatManager
             }
             
         }
-        else if(op.type == (int)eOperateType.es_Strike)
+        else if(op.type == OperateType.StrikeOrder)
         {
             int strikeOrderId = op.paras[0];
             RegionId = op.paras[1];
@@ -1456,7 +1456,7 @@ public class CombatManager
             int targetRegionId = op.paras[3];
             OrderInfo orderInfo = ConfigMgr.Instance.GetOrder(targetOrderId);
 
-            if(orderInfo.Type == (int)eOrderType.eot_Money)
+            if(orderInfo.Type == OrderType.Tax)
             {
                 //突袭方获得一个金钱
                 lord.MoneyManager.AddMoney(1);
@@ -1477,7 +1477,7 @@ public class CombatManager
             jo.Add("targetregion", targetRegionId);
             MsgManager.Instance.BroadcastMessage(eMsgHeadDefine.msgStrikeOrder, jo.ToString());
         }
-        else if (op.type == (int)eOperateType.es_Make_History)
+        else if (op.type == OperateType.SettleOrder)
         {
             int orderId = op.paras[0];
             RegionId = op.paras[1];
@@ -1570,7 +1570,7 @@ public class CombatManager
 
         if (lord.OrderManager.recordLst.Count == 0)
         {
-            List<Order> orders = lord.OrderManager.GetDeployedOrders((int)eOrderType.eot_Recruit);
+            List<Order> orders = lord.OrderManager.GetDeployedOrders(OrderType.Recruit);
             if (orders.Count > 0)
             {
                 WarningManager.Instance.WarningTip("必须结算一个征募指令");
@@ -1596,11 +1596,11 @@ public class CombatManager
                 Operate op = OperateManager.Instance.GetFirstOperate();
                 if (null != op)
                 {
-                    if (op.type == (int)eOperateType.es_Recruit)
+                    if (op.type == OperateType.ExecuteRecruit)
                     {
                         recruitLst.Add(string.Format("{0}&{1}&{2}&{3}", 0, op.paras[0], op.paras[1], op.paras[3]));
                     }
-                    else if (op.type == (int)eOperateType.es_Upgrade)
+                    else if (op.type == OperateType.ExecuteUpgrade)
                     {
                         recruitLst.Add(string.Format("{0}&{1}&{2}&{3}", 1, op.paras[0], op.paras[1], op.paras[2]));
                     }
@@ -1639,11 +1639,11 @@ public class CombatManager
             Operate op = OperateManager.Instance.GetFirstOperate();
             if (null != op)
             {
-                if (op.type == (int)eOperateType.es_Recruit)
+                if (op.type == OperateType.ExecuteRecruit)
                 {
                     recruitLst.Add(string.Format("{0}&{1}&{2}&{3}", 0, op.paras[0], op.paras[1], op.paras[3]));
                 }
-                else if (op.type == (int)eOperateType.es_Upgrade)
+                else if (op.type == OperateType.ExecuteUpgrade)
                 {
                     recruitLst.Add(string.Format("{0}&{1}&{2}&{3}", 1, op.paras[0], op.paras[1], op.paras[2]));
                 }
@@ -1722,7 +1722,7 @@ public class CombatManager
 
         for(int i=armyLst.Count-1;i>=0;--i)
         {
-            if (armyLst[i].Type == (int)eUnitype.eut_Engineer)
+            if (armyLst[i].Type == (int)eArmyType.assault)
             {
                 armyIdLst.Add(armyLst[i].Id);
                 Cob.KillArmy(lord, armyLst[i]);
@@ -1843,7 +1843,7 @@ public class CombatManager
             }
         }else
         {
-            List<Order> orders = lord.OrderManager.GetDeployedOrders((int)eOrderType.eot_March);
+            List<Order> orders = lord.OrderManager.GetDeployedOrders(OrderType.March);
             if (orders.Count > 0)
             {
                 WarningManager.Instance.WarningTip("必须结算一个行军指令");
@@ -1857,16 +1857,16 @@ public class CombatManager
         if (null != op)
         {                        
 
-            if (op.type == (int)eOperateType.es_Make_History)
+            if (op.type == OperateType.SettleOrder)
             {                
                 RegionId = op.paras[1];
-            }else if(op.type == (int)eOperateType.es_MarchEndReg)
+            }else if(op.type == OperateType.ExecuteMarch)
             {
                 RegionId = op.paras[0];
             }
             //行军后海域上没有军队则释放该海域
             RegionInfo regInfo = ConfigMgr.Instance.GetRegion(RegionId);
-            if(null != regInfo && regInfo.Type == (int)eRegionType.ertSea)
+            if(null != regInfo && regInfo.Type == RegionType.Sea)
             {
                 List<Army> regArmy = lord.ArmyManager.AllArmysOnRegion(RegionId);
                 if (regArmy.Count == 0)
@@ -1919,7 +1919,7 @@ public class CombatManager
         int seaLordId = 0;
         List<Army> seaArmy = null;
         List<int> adjPorts = toReg.Info.AdjacentPortLst;
-        if(toReg.Info.Type == (int)eRegionType.ertLand && adjPorts.Count > 0)
+        if(toReg.Info.Type == RegionType.Land && adjPorts.Count > 0)
         {
             seaReg = Cob.DataMgr.RegionMgr.GetRegionByID(adjPorts[0]);
             seaLordId = seaReg.OccupiedLordId;
@@ -1974,7 +1974,7 @@ public class CombatManager
 
                 for (int i = 0; i < shouldGetArmyCnt; ++i)
                 {
-                    Army ar = Cob.RecruitByType(lord.LordID, seaReg.Id,(int)eUnitype.eut_Sea);
+                    Army ar = Cob.RecruitByType(lord.LordID, seaReg.Id,(int)eArmyType.naval);
                     if(null != ar)
                     {
                         lord.ArmyManager.RecruitDic.Add(ar.Id, seaReg.Id);
@@ -1995,7 +1995,7 @@ public class CombatManager
         if(null != ar)
         {
             lord.ArmyManager.RecruitDic.Add(ar.Id, recruitReg.Id);
-            OperateManager.Instance.AddOperate((int)eOperateType.es_Recruit, new int[] { ar.Id,recruitReg.Id,occLordId,orderReg.Id });
+            OperateManager.Instance.AddOperate(OperateType.ExecuteRecruit, new int[] { ar.Id,recruitReg.Id,occLordId,orderReg.Id });
 
             orderReg.RecruitmentUsed += ar.Info.Recruitment;
             
@@ -2024,7 +2024,7 @@ public class CombatManager
         {
             Region recupReg = Cob.DataMgr.RegionMgr.GetRegionByID(oldPos);
             lord.ArmyManager.UpgradeDic.Add(oldArmy.Id, ar.Id);
-            OperateManager.Instance.AddOperate((int)eOperateType.es_Upgrade, new int[] { oldArmy.Id, ar.Id, oldPos });
+            OperateManager.Instance.AddOperate(OperateType.ExecuteUpgrade, new int[] { oldArmy.Id, ar.Id, oldPos });
 
             recupReg.RecruitmentUsed += oldArmy.Info.UpgradeEvolution;
             //更新士兵列表、指令结算按钮状态
@@ -2048,7 +2048,7 @@ public class CombatManager
         //征募的军队需要加入领主管理器中，以方便军队撤销的时候不会删除不是征募的军队
         if (null != ar)
         {
-            OperateManager.Instance.AddOperate((int)eOperateType.es_Recruit, new int[] { ar.Id, recruitReg.Id, occLordId,recsupReg.Id });
+            OperateManager.Instance.AddOperate(OperateType.ExecuteRecruit, new int[] { ar.Id, recruitReg.Id, occLordId,recsupReg.Id });
             lord.ArmyManager.RecruitDic.Add(ar.Id, recruitReg.Id);
             recsupReg.RecruitmentUsed += ar.Info.Recruitment;
         }
@@ -2231,7 +2231,7 @@ public class CombatManager
 
         //目标区域有港口时，撤销捕获的船只
         List<int> attachLst = toReg.Info.AdjacentPortLst;
-        if (toReg.Info.Type == (int)eRegionType.ertLand && attachLst.Count > 0)
+        if (toReg.Info.Type == RegionType.Land && attachLst.Count > 0)
         {
 
             int seaRegId = attachLst[0];
@@ -2388,28 +2388,28 @@ public class CombatManager
             return;
         }
 
-        if (op.type == (int)eOperateType.es_Deploy)
+        if (op.type == OperateType.DeployOrder)
         {
             int orderId = op.paras[0];
             RevokeDeploy(orderId);
             OperateManager.Instance.RemoveOperate();
 
         }
-        else if (op.type == (int)eOperateType.es_Remove)
+        else if (op.type == OperateType.RemoveOrder)
         {
             int orderId = op.paras[0];
             int regionId = op.paras[1];
             RevokeRemove(orderId, regionId);
             OperateManager.Instance.RemoveOperate();
         }
-        else if (op.type == (int)eOperateType.es_Modify)
+        else if (op.type == OperateType.ModifyOrder)
         {
             int orderId = op.paras[0];
             int regionId = op.paras[1];
             RevokeModify(regionId, orderId);
             OperateManager.Instance.RemoveOperate();
         }
-        else if (op.type == (int)eOperateType.es_Strike)
+        else if (op.type == OperateType.StrikeOrder)
         {
             int strikeOrderId = op.paras[0];
             int strikeRegionId = op.paras[1];
@@ -2418,14 +2418,14 @@ public class CombatManager
             RevokeStrike(strikeOrderId, strikeRegionId, targetOrderId, targetRegionId);
             OperateManager.Instance.RemoveOperate();
         }
-        else if (op.type == (int)eOperateType.es_Make_History)
+        else if (op.type == OperateType.SettleOrder)
         {
             int orderId = op.paras[0];
             int regionId = op.paras[1];
             RevokeSettle(orderId, regionId);
             OperateManager.Instance.RemoveOperate();
         }
-        else if(op.type == (int)eOperateType.es_MarchEndReg)
+        else if(op.type == OperateType.ExecuteMarch)
         {
             int fromRegId = op.paras[0];
             int toRegId = op.paras[1];
@@ -2442,7 +2442,7 @@ public class CombatManager
             OperateManager.Instance.RemoveOperate();
             
         }
-        else if(op.type == (int)eOperateType.es_Recruit)
+        else if(op.type == OperateType.ExecuteRecruit)
         {
             int armyId = op.paras[0];
             int occupiedLordId = op.paras[2];
@@ -2452,7 +2452,7 @@ public class CombatManager
 
             OperateManager.Instance.RemoveOperate();
         }
-        else if(op.type == (int)eOperateType.es_Upgrade)
+        else if(op.type == OperateType.ExecuteUpgrade)
         {
             int oldArmyId = op.paras[0];
             int newArmyId = op.paras[1];

@@ -73,75 +73,6 @@ public enum eLordType
     eltWei = 1,
     eltShu = 2,
     eltWu = 3,
-    eltLordofWei = eltWei,
-    eltLordofShu = eltShu,
-}
-
-/// <summary>
-/// 军队状态，与 ArmyStatus 的编号一致
-/// </summary>
-public enum eRegionState
-{
-    Lost = ArmyStatus.Idle,
-    Occupied = ArmyStatus.Alive,
-    Unknow = ArmyStatus.Defeated,
-}
-
-/// <summary>
-/// 指令类型，与 OrderType 的编号一致
-/// </summary>
-public enum eOrderType
-{
-    March = OrderType.March,
-    Strike = OrderType.Strike,
-    Recruit = OrderType.Recruit,
-    eotMarch = OrderType.March,
-    eotTax = OrderType.Tax,
-    eot_March = OrderType.March,
-    eot_Strike = OrderType.Strike,
-    eot_Money = OrderType.Tax,
-    eot_Recruit = OrderType.Recruit,
-}
-
-/// <summary>
-/// 本地操作类型，与 OperateType 的编号一致
-/// </summary>
-public enum eOperateType
-{
-    es_Deploy = OperateType.DeployOrder,
-    es_Remove = OperateType.RemoveOrder,
-    DelOrder = OperateType.RemoveOrder,
-    es_Modify = OperateType.ModifyOrder,
-    es_Strike = OperateType.StrikeOrder,
-    Strike = OperateType.StrikeOrder,
-    es_MarchEndReg = OperateType.ExecuteMarch,
-    es_Recruit = OperateType.ExecuteRecruit,
-    es_Upgrade = OperateType.ExecuteUpgrade,
-    es_Make_History = OperateType.SettleOrder,
-    Pass = OperateType.SettleOrder,
-}
-
-public enum OPERATE_TYPE
-{
-    MARCH_CORPS = OperateType.ExecuteMarch,
-}
-
-/// <summary>
-/// 区域类型，与 RegionType 的编号一致
-/// </summary>
-public enum eRegionType
-{
-    ertLand = RegionType.Land,
-    ertSea = RegionType.Sea,
-}
-
-/// <summary>
-/// 城市类型，与 CityType 的编号一致
-/// </summary>
-public enum eCityType
-{
-    City = CityType.County,
-    Metro = CityType.State,
 }
 
 /// <summary>
@@ -153,12 +84,6 @@ public enum eOccupiedType
     eotMoney = 1,
 }
 
-public enum eOccupyType
-{
-    None = eOccupiedType.eotBlank,
-    Locality = eOccupiedType.eotMoney,
-}
-
 /// <summary>
 /// 兵种
 /// </summary>
@@ -168,20 +93,6 @@ public enum eArmyType
     cvalry = 2,
     assault = 3,
     naval = 4,
-}
-
-public enum eUnitype
-{
-    eut_Engineer = eArmyType.assault,
-    eut_Sea = eArmyType.naval,
-}
-
-namespace Toast
-{
-    public enum ArmyTypeInfo
-    {
-        Pirate = eArmyType.assault,
-    }
 }
 
 /// <summary>

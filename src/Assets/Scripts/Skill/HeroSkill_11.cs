@@ -38,7 +38,7 @@ public class HeroSkill_11 : HeroSkill
     {
         Order order = null;
         int i = 9999;
-        List<Order> orderLst = lord.OrderManager.GetDeployedOrders((int)eOrderType.eotTax);
+        List<Order> orderLst = lord.OrderManager.GetDeployedOrders(OrderType.Tax);
         for (int j = 0; j < orderLst.Count; j++)
         {
             if (orderLst[j].Position < i && orderLst[j].Position !=WarRegionid)
@@ -54,7 +54,7 @@ public class HeroSkill_11 : HeroSkill
     {
         int strength = -2;
         Order order = null;
-        List<Order> orderLst = lord.OrderManager.GetDeployedOrders((int)eOrderType.eotMarch);
+        List<Order> orderLst = lord.OrderManager.GetDeployedOrders(OrderType.March);
         for (int j = 0; j < orderLst.Count; j++)
         {
             if (orderLst[j].Info.Combat_strength > strength && orderLst[j].Position != WarRegionid)

@@ -671,7 +671,7 @@ public class CRegionCanvas : CObject {
         {
             operLst.Add(marchLst[i].Id);
         }
-        OperateManager.Instance.AddOperate((int)OPERATE_TYPE.MARCH_CORPS, operLst.ToArray());
+        OperateManager.Instance.AddOperate(OperateType.ExecuteMarch, operLst.ToArray());
         //该军团行军部署
         for (int i = 0; i < marchLst.Count; i++)
         {

@@ -233,7 +233,7 @@ public class ArmyManager
             {
                 if (armys[i].Status == 1)
                 { // 如果兵力不为0，有兵才有兵力
-                    if (armys[i].Type == (int)Toast.ArmyTypeInfo.Pirate)
+                    if (armys[i].Type == (int)eArmyType.assault)
                     {
                         if (targetRegion.Info.Recruitment > 0)
                         {
@@ -261,7 +261,7 @@ public class ArmyManager
         {
             for (int i = 0; i < armyLst.Count; i++)
             {
-                if (armyLst[i].Status == 1 && armyLst[i].Type != (int)Toast.ArmyTypeInfo.Pirate)
+                if (armyLst[i].Status == 1 && armyLst[i].Type != (int)eArmyType.assault)
                 { // 如果兵力不为0，有兵才有兵力
                     strength += armyLst[i].Info.Combat_strength;
                 }

@@ -138,10 +138,10 @@ public class CArmyCanvas : CObject
                 }
                 break;
             case RoundState.March:
-                if (cArmy.Data.Status == (int)eRegionState.Occupied)
+                if (cArmy.Data.Status == ArmyStatus.Alive)
                 {
                     Order order = lord.OrderManager.GetDeployedOrder(cArmy.Data.Position);
-                    if (null != order && order.Info.Type == (int)eOrderType.March)
+                    if (null != order && order.Info.Type == OrderType.March)
                     {
                         List<Order> recordLst = lord.OrderManager.recordLst;
                         if (recordLst.Count == 0)
@@ -170,7 +170,7 @@ public class CArmyCanvas : CObject
                 }
                 break;
             case RoundState.Recruit:
-                if (cArmy.Data.Status == (int)eRegionState.Occupied && CFCob.OrderCanvas.RecordOrderId != 0)
+                if (cArmy.Data.Status == ArmyStatus.Alive && CFCob.OrderCanvas.RecordOrderId != 0)
                 {
                     CFCob.OpenArmyDlg(eventPos, cArmy.Data, true);
                 }
@@ -322,7 +322,7 @@ public class CArmyCanvas : CObject
 
     void RefreshArmyStatus(CArmy cArmy)
     {
-        if(cArmy.Data.Status == (int)eRegionState.Lost)
+        if(cArmy.Data.Status == ArmyStatus.Idle)
         {
             cArmy.gameObject.SetActive(false);
             return;
@@ -340,7 +340,7 @@ public class CArmyCanvas : CObject
             img.sprite = GetArmyIcon(cArmyLordDic[cArmy], cArmy.Data.Type);
             img.SetNativeSize();
         }
-        float alpha = cArmy.Data.Status == (int)eRegionState.Unknow ? 0.6f : 1f;
+        float alpha = cArmy.Data.Status == ArmyStatus.Defeated ? 0.6f : 1f;
         img.color = new Color(1f, 1f, 1f, alpha);
 
         if(cArmyLordDic.ContainsKey(cArmy))

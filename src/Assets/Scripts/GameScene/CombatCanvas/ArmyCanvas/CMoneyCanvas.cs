@@ -51,14 +51,14 @@ public class CMoneyCanvas : CObject
     {
         if (moneyDic.ContainsKey(reg.Id))
         {
-            if(reg.OccupiedType == (int)eOccupyType.None)
+            if(reg.OccupiedType == (int)eOccupiedType.eotBlank)
             {
                 RemoveMoney(reg.Id);
             }
         }
         else
         {
-            if (reg.OccupiedType == (int)eOccupyType.Locality)
+            if (reg.OccupiedType == (int)eOccupiedType.eotMoney)
             {
                 AddMoney(reg.OccupiedLordId, reg.Id);
             }

@@ -231,18 +231,18 @@ public class COrderCanvas : CObject
             if(CombatManager.Instance.Cob.DataMgr.RoundInfoMgr.GetRoundState() == RoundState.Deploy)
             {
                 lord.OrderManager.recordLst.Remove(curOrder);
-                OperateManager.Instance.AddOperate((int)eOperateType.DelOrder, new int[] { curOrder.Id, curOrder.Position });
+                OperateManager.Instance.AddOperate(OperateType.RemoveOrder, new int[] { curOrder.Id, curOrder.Position });
                 CombatManager.Instance.Cob.RemoveOrder(lord, curOrder);
             }
             else if (CombatManager.Instance.Cob.DataMgr.RoundInfoMgr.GetRoundState() == RoundState.Modify)
             {
                 if (OperateManager.Instance.IsEmpty())
                 {
-                    OperateManager.Instance.AddOperate((int)eOperateType.DelOrder, new int[] { curOrder.Id, curOrder.Position });
+                    OperateManager.Instance.AddOperate(OperateType.RemoveOrder, new int[] { curOrder.Id, curOrder.Position });
                     CombatManager.Instance.Cob.RemoveOrder(lord, curOrder);
                 }
             }
-            else if (CombatManager.Instance.Cob.DataMgr.RoundInfoMgr.GetRoundState() == RoundState.Strike && curOrder.Info.Type == (int)eOrderType.Strike)
+            else if (CombatManager.Instance.Cob.DataMgr.RoundInfoMgr.GetRoundState() == RoundState.Strike && curOrder.Info.Type == OrderType.Strike)
             {
                 if (OperateManager.Instance.IsEmpty())
                 {
@@ -253,11 +253,11 @@ public class COrderCanvas : CObject
                     else if (recordOrder == curOrder)
                     {
                         SelectOrder(null);
-                        OperateManager.Instance.AddOperate((int)eOperateType.Pass, new int[] { curOrder.Id, curOrder.Position });
+                        OperateManager.Instance.AddOperate(OperateType.SettleOrder, new int[] { curOrder.Id, curOrder.Position });
                         CombatManager.Instance.Cob.SettleOrder(curOrder);
                     }
                 }
-            }else if (CombatManager.Instance.Cob.DataMgr.RoundInfoMgr.GetRoundState() == RoundState.March && curOrder.Info.Type == (int)eOrderType.March)
+            }else if (CombatManager.Instance.Cob.DataMgr.RoundInfoMgr.GetRoundState() == RoundState.March && curOrder.Info.Type == OrderType.March)
             {
                 if (null == recordOrder)
                 {
@@ -267,7 +267,7 @@ public class COrderCanvas : CObject
                 else if (recordOrder == curOrder)
                 {
                     SelectOrder(null);
-                    OperateManager.Instance.AddOperate((int)eOperateType.Pass, new int[] { curOrder.Id, curOrder.Position });
+                    OperateManager.Instance.AddOperate(OperateType.SettleOrder, new int[] { curOrder.Id, curOrder.Position });
                     CombatManager.Instance.Cob.SettleOrder(curOrder);
                 }
                 else if (OperateManager.Instance.IsEmpty())
@@ -280,7 +280,7 @@ public class COrderCanvas : CObject
                     lord.OrderManager.recordLst.Add(curOrder);
                 }
             }
-            else if (CombatManager.Instance.Cob.DataMgr.RoundInfoMgr.GetRoundState() == RoundState.Recruit && curOrder.Info.Type == (int)eOrderType.Recruit)
+            else if (CombatManager.Instance.Cob.DataMgr.RoundInfoMgr.GetRoundState() == RoundState.Recruit && curOrder.Info.Type == OrderType.Recruit)
             {
                 if (null == recordOrder)
                 {
@@ -290,7 +290,7 @@ public class COrderCanvas : CObject
                 else if (recordOrder == curOrder)
                 {
                     SelectOrder(null);
-                    OperateManager.Instance.AddOperate((int)eOperateType.Pass, new int[] { curOrder.Id, curOrder.Position });
+                    OperateManager.Instance.AddOperate(OperateType.SettleOrder, new int[] { curOrder.Id, curOrder.Position });
                     CombatManager.Instance.Cob.SettleOrder(curOrder);
                 }
             }
@@ -300,13 +300,13 @@ public class COrderCanvas : CObject
             if (CombatManager.Instance.Cob.DataMgr.RoundInfoMgr.GetRoundState() == RoundState.Strike && 
                 OperateManager.Instance.IsEmpty() &&
                 null != recordOrder &&
-                recordOrder.Info.Type == (int)eOrderType.Strike)
+                recordOrder.Info.Type == OrderType.Strike)
             {
                 string warStr = CheckStrike(recordOrder, cOrder.Data);
                 if(string.IsNullOrEmpty(warStr))
                 {
                     SelectOrder(null);
-                    OperateManager.Instance.AddOperate((int)eOperateType.Strike, new int[] { recordOrder.Id, recordOrder.Position, cOrder.Data.Id, cOrder.Data.Position });
+                    OperateManager.Instance.AddOperate(OperateType.StrikeOrder, new int[] { recordOrder.Id, recordOrder.Position, cOrder.Data.Id, cOrder.Data.Position });
                     CombatManager.Instance.Cob.Strike(recordOrder, cOrder.Data);
                 }
                 else
@@ -346,16 +346,16 @@ public class COrderCanvas : CObject
 
     string CheckAbandonOrder(Order order)
     {
-        if(order.Info.Type != (int)eOrderType.Strike &&
-            order.Info.Type != (int)eOrderType.March &&
-            order.Info.Type != (int)eOrderType.Recruit)
+        if(order.Info.Type != OrderType.Strike &&
+            order.Info.Type != OrderType.March &&
+            order.Info.Type != OrderType.Recruit)
         {
             return "只有突袭指令、行军指令、征兵指令可以放弃！";
         }
 
-        if ((order.Info.Type == (int)eOrderType.Strike && CombatManager.Instance.Cob.DataMgr.RoundInfoMgr.GetRoundState() != RoundState.Strike) ||
-            (order.Info.Type == (int)eOrderType.March && CombatManager.Instance.Cob.DataMgr.RoundInfoMgr.GetRoundState() != RoundState.March)||
-            (order.Info.Type == (int)eOrderType.Recruit && CombatManager.Instance.Cob.DataMgr.RoundInfoMgr.GetRoundState() != RoundState.Recruit))
+        if ((order.Info.Type == OrderType.Strike && CombatManager.Instance.Cob.DataMgr.RoundInfoMgr.GetRoundState() != RoundState.Strike) ||
+            (order.Info.Type == OrderType.March && CombatManager.Instance.Cob.DataMgr.RoundInfoMgr.GetRoundState() != RoundState.March)||
+            (order.Info.Type == OrderType.Recruit && CombatManager.Instance.Cob.DataMgr.RoundInfoMgr.GetRoundState() != RoundState.Recruit))
         {
             return string.Format("当前处于<{0}>阶段，不能放弃<{1}>指令！", CombatManager.Instance.Cob.DataMgr.RoundInfoMgr.GetRoundState(), order.Info.Name);
         }
