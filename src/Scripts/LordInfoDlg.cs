@@ -227,16 +227,16 @@ public class LordInfoDlg : MonoBehaviour
             return null;
         }
         HouseInfo houseInfo = ConfigMgr.Instance.GetHouse(lordId);
-        switch (armyType)
+        switch ((eArmyType)armyType)
         {
-            case 1:
+            case eArmyType.footman:
                 return this.armyAtlas.GetSprite(houseInfo.Footman_icon);
                 
-            case 2:
+            case eArmyType.cvalry:
                 return this.armyAtlas.GetSprite(houseInfo.Knight_icon);
-            case 3:
+            case eArmyType.assault:
                 return this.armyAtlas.GetSprite(houseInfo.SiegeEngines_icon);
-            case 4:
+            case eArmyType.naval:
                 return this.armyAtlas.GetSprite(houseInfo.Ship_icon);
             default:
                 return null;

@@ -25,10 +25,10 @@ public class ArmyDlg : MonoBehaviour
         UICtrlPair uiCtrlPair = GetComponent<UICtrlPair>();
 
         armyPrefabs = new Dictionary<int, GameObject>();
-        armyPrefabs.Add(1, uiCtrlPair.GetCtrl("兵"));
-        armyPrefabs.Add(2, uiCtrlPair.GetCtrl("马"));
-        armyPrefabs.Add(3, uiCtrlPair.GetCtrl("车"));
-        armyPrefabs.Add(4, uiCtrlPair.GetCtrl("船"));
+        armyPrefabs.Add((int)eArmyType.footman, uiCtrlPair.GetCtrl("兵"));
+        armyPrefabs.Add((int)eArmyType.cvalry, uiCtrlPair.GetCtrl("马"));
+        armyPrefabs.Add((int)eArmyType.assault, uiCtrlPair.GetCtrl("车"));
+        armyPrefabs.Add((int)eArmyType.naval, uiCtrlPair.GetCtrl("船"));
 
         armyAtlas = GetComponent<SpriteAtlas>();
 
@@ -77,15 +77,15 @@ public class ArmyDlg : MonoBehaviour
         }
 
         HouseInfo houseInfo = ConfigMgr.Instance.GetHouse(lordId);
-        switch (armyType)
+        switch ((eArmyType)armyType)
         {
-            case 1:
+            case eArmyType.footman:
                 return armyAtlas.GetSprite(houseInfo.Footman_icon);
-            case 2:
+            case eArmyType.cvalry:
                 return armyAtlas.GetSprite(houseInfo.Knight_icon);
-            case 3:
+            case eArmyType.assault:
                 return armyAtlas.GetSprite(houseInfo.SiegeEngines_icon);
-            case 4:
+            case eArmyType.naval:
                 return armyAtlas.GetSprite(houseInfo.Ship_icon);
         }
 
@@ -201,10 +201,10 @@ public class ArmyDlg : MonoBehaviour
             return "当前不处于征兵阶段！";
         }
 
-        if (region.Info.Type == 1)
+        if (region.Info.Type == RegionType.Land)
         {
             Order order = lord.OrderManager.GetDeployedOrder(region.Id);
-            if (order != null && order.Info.Type == 6)
+            if (order != null && order.Info.Type == OrderType.Recruit)
             {
                 orderRegionLst.Add(region.Id);
             }
@@ -217,7 +217,7 @@ public class ArmyDlg : MonoBehaviour
                 for (int i = 0; i < lands.Count; i++)
                 {
                     Order order = lord.OrderManager.GetDeployedOrder(lands[i]);
-                    if (order != null && order.Info.Type == 6)
+                    if (order != null && order.Info.Type == OrderType.Recruit)
                     {
                         orderRegionLst.Add(lands[i]);
                     }
@@ -270,8 +270,8 @@ public class ArmyDlg : MonoBehaviour
             return string.Format("{0}征募数量已达上限！", armyInfo.Name);
         }
 
-        if ((armyInfo.Region == 0 && region.Info.Type != 1)
-            || (armyInfo.Region == 1 && region.Info.Type == 1))
+        if ((armyInfo.Region == 0 && region.Info.Type != RegionType.Land)
+            || (armyInfo.Region == 1 && region.Info.Type == RegionType.Land))
         {
             return "征募兵种和区域类型不匹配！";
         }
@@ -314,17 +314,17 @@ public class ArmyDlg : MonoBehaviour
 
         Region region = CombatManager.Instance.Cob.DataMgr.RegionMgr.GetRegionByID(army.Position);
         Order order = lord.OrderManager.GetDeployedOrder(army.Position);
-        if (order == null || order.Info.Type != 6)
+        if (order == null || order.Info.Type != OrderType.Recruit)
         {
             return "当前区域未放置征兵指令！";
         }
 
-        if (army.Type != 1)
+        if (army.Type != (int)eArmyType.footman)
         {
             return "只有步兵可以升级！";
         }
 
-        if (targetArmy != 2 && targetArmy != 3)
+        if (targetArmy != (int)eArmyType.cvalry && targetArmy != (int)eArmyType.assault)
         {
             return "目标单位不是可升级单位";
         }
@@ -414,8 +414,8 @@ public class ArmyDlg : MonoBehaviour
             return string.Format("{0}征募数量已达上限！", armyInfo.Name);
         }
 
-        if ((armyInfo.Region == 0 && region.Info.Type != 1)
-            || (armyInfo.Region == 1 && region.Info.Type == 1))
+        if ((armyInfo.Region == 0 && region.Info.Type != RegionType.Land)
+            || (armyInfo.Region == 1 && region.Info.Type == RegionType.Land))
         {
             return "征募兵种和区域类型不匹配！";
         }
@@ -437,12 +437,12 @@ public class ArmyDlg : MonoBehaviour
             return "当前区域不可征兵！";
         }
 
-        if (army.Type != 1)
+        if (army.Type != (int)eArmyType.footman)
         {
             return "只有步兵可以升级！";
         }
 
-        if (targetArmy != 2 && targetArmy != 3)
+        if (targetArmy != (int)eArmyType.cvalry && targetArmy != (int)eArmyType.assault)
         {
             return "目标单位不是可升级单位";
         }

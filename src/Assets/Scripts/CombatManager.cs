@@ -2265,7 +2265,7 @@ public class CombatManager
                         Army ar = Cob.DataMgr.GetArmyManager(resolveLordId).GetArmyById(resovleInfo[i]);
                         if (null != ar)
                         {
-                            ar.Status = 1;
+                            ar.Status = ArmyStatus.Alive;
                             ar.Position = seaRegId;
                             CFCob.ArmyCanvas.RefreshArmyStatus(ar);
                         }

@@ -36,7 +36,7 @@ public class Region : IDataObject
     public int OccupiedLordId {
         get
         {
-            if (this.Info.Type == 3 && this.Info.AdjacentLandLst.Count > 0)
+            if (this.Info.Type == RegionType.Port && this.Info.AdjacentLandLst.Count > 0)
             {
                 int adjacentRegionId = this.Info.AdjacentLandLst[0];
                 Region adjacentRegion = CombatManager.Instance.Cob.DataMgr.RegionMgr.GetRegionByID(adjacentRegionId);

@@ -12,7 +12,7 @@ public class HeroSkill_1 : HeroSkill
             return;
         }
         OrderInfo info = data.DefendData.OrderInfo;
-        if (info != null && info.Type == 2)
+        if (info != null && info.Type == OrderType.Defense)
         {
             data.DefendData.OrderStrengthMul = 2;
         }

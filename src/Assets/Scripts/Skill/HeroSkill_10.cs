@@ -8,7 +8,7 @@ public class HeroSkill_10 : HeroSkill
             return;
         }
 
-        SkillInfo info = ConfigMgr.Instance.GetSkill(10);
+        SkillInfo info = ConfigMgr.Instance.GetSkill(SkillId);
         if (info.Parameter != string.Empty)
         {
             int enemyLordId = data.GetEnemyData(LordId).LordId;

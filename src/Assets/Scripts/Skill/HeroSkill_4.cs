@@ -17,7 +17,7 @@ public class HeroSkill_4 : HeroSkill
             for (int i = 0; i < data.AttackData.ArmyLst.Count; i++)
             {
                 army = data.AttackData.ArmyLst[i];
-                if (army.Type == 1)
+                if (army.Type == (int)eArmyType.footman)
                 {
                     count++;
                 }
@@ -28,7 +28,7 @@ public class HeroSkill_4 : HeroSkill
             List<Army> suppArmyLst = data.AttackData.GetSupportArmyList();
             for (int j = 0; j < suppArmyLst.Count; j++)
             {
-                if (suppArmyLst[j] != null && suppArmyLst[j].Type == 1 && suppArmyLst[j].Status == 1)
+                if (suppArmyLst[j] != null && suppArmyLst[j].Type == (int)eArmyType.footman && suppArmyLst[j].Status == ArmyStatus.Alive)
                 {
                     count++;
                 }

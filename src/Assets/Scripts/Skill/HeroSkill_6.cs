@@ -38,7 +38,7 @@ public class HeroSkill_6 : HeroSkill
         int count = 0;
         for (int i = 0; i < lst.Count; i++)
         {
-            if (lst[i] != null && lst[i].Type == 4 && lst[i].Status == 1)
+            if (lst[i] != null && lst[i].Type == (int)eArmyType.naval && lst[i].Status == ArmyStatus.Alive)
             {
                 count++;
             }

@@ -360,13 +360,13 @@ public class CRegionCanvas : CObject {
             return false;
         }
         //已经保有经济统治权
-        if (region.OccupiedType == 1)
+        if (region.OccupiedType == (int)eOccupiedType.eotMoney)
         {
             return false;
         }
         //奇门地区
         RegionInfo regInfo = ConfigMgr.Instance.GetRegion(region.Id);
-        if (regInfo.Type == 2 || regInfo.Type == 3)
+        if (regInfo.Type == RegionType.Sea || regInfo.Type == RegionType.Port)
         {
             return false;
         }
@@ -382,7 +382,7 @@ public class CRegionCanvas : CObject {
         tarRegList.Add(fromRegion);
 
         Lord lord = CombatManager.Instance.Cob.DataMgr.LordMgr.GetLordById(CombatManager.Instance.Cob.DataMgr.LordMgr.MyLordid);
-        List<Army> shipLst = lord.ArmyManager.GetLivingArmy(4);
+        List<Army> shipLst = lord.ArmyManager.GetLivingArmy((int)eArmyType.naval);
 
         FindReachableRegion(regionList, shipLst, ref tarRegList);
         return tarRegList;
@@ -637,7 +637,7 @@ public class CRegionCanvas : CObject {
                 Lord defendLord = CombatManager.Instance.Cob.DataMgr.LordMgr.GetLordById(toReg.OccupiedLordId);
                 if (defendLord.ArmyManager.AllArmysOnRegion(toReg.Id).Count == 0)//大军撤走
                 {
-                    CombatManager.Instance.Cob.DataMgr.RegionMgr.SetRegionOccupiedType(toReg.Id, 0);
+                    CombatManager.Instance.Cob.DataMgr.RegionMgr.SetRegionOccupiedType(toReg.Id, (int)eOccupiedType.eotBlank);
                     CFCob.MoneyCanvas.RefreshMoney(toReg);
                     SimpleMarch(fromReg, toReg, marchLst);
                 }
@@ -805,7 +805,7 @@ public class CRegionCanvas : CObject {
             if (success)
             {
                 lord.ArmyManager.MoneyCtrlDic[fromReg.Id] = 1;
-                CombatManager.Instance.Cob.DataMgr.RegionMgr.SetRegionOccupiedType(fromReg.Id, 1);
+                CombatManager.Instance.Cob.DataMgr.RegionMgr.SetRegionOccupiedType(fromReg.Id, (int)eOccupiedType.eotMoney);
 
                 CFCob.MoneyCanvas.RefreshMoney(fromReg);
             }

@@ -59,7 +59,7 @@ public class ArmyManager
                 tmp.Id = type * 100 + i;
                 tmp.Type = type;
                 tmp.Position = 0;
-                tmp.Status = 0;
+                tmp.Status = ArmyStatus.Idle;
                 allArmyLst.Add(tmp);
                 allArmyDic[type].Add(tmp);
             }
@@ -91,9 +91,9 @@ public class ArmyManager
         for (int i = 0; i < allArmyLst.Count; i++)
         {
             Army army = allArmyLst[i];
-            if (army.Status == 2)
+            if (army.Status == ArmyStatus.Defeated)
             {
-                army.Status = 1;
+                army.Status = ArmyStatus.Alive;
             }
         }
     }
@@ -104,7 +104,7 @@ public class ArmyManager
         for (int i = 0; i < allArmyLst.Count; i++)
         {
             Army army = allArmyLst[i];
-            if (army.Status != 0)
+            if (army.Status != ArmyStatus.Idle)
             {
                 if (armyType == -1)
                 {
@@ -130,7 +130,7 @@ public class ArmyManager
             List<Army> armys = allArmyDic[armyType];
             for (int i = 0; i < armys.Count; i++)
             {
-                if (armys[i].Status == 0)
+                if (armys[i].Status == ArmyStatus.Idle)
                 {
                     stock++;
                 }
@@ -146,7 +146,7 @@ public class ArmyManager
             List<Army> armys = allArmyDic[armyType];
             for (int i = 0; i < armys.Count; i++)
             {
-                if (armys[i].Status == 0)
+                if (armys[i].Status == ArmyStatus.Idle)
                 {
                     return armys[i];
                 }
@@ -158,7 +158,7 @@ public class ArmyManager
     public void KillArmy(Army army)
     {
         army.Position = 0;
-        army.Status = 0;
+        army.Status = ArmyStatus.Idle;
     }
 
     public void KillArmys(List<Army> armyLst)
@@ -175,7 +175,7 @@ public class ArmyManager
         for (int i = 0; i < allArmyLst.Count; i++)
         {
             Army army = allArmyLst[i];
-            if (army.Position == regionid && army.Status != 0)
+            if (army.Position == regionid && army.Status != ArmyStatus.Idle)
             {
                 armyLst.Add(allArmyLst[i]);
             }
@@ -190,7 +190,7 @@ public class ArmyManager
         {
             if (allArmyLst[i].Position == regionid &&
                 allArmyLst[i].Type == armyType &&
-                allArmyLst[i].Status != 0)
+                allArmyLst[i].Status != ArmyStatus.Idle)
             {
                 armyLst.Add(allArmyLst[i]);
             }
@@ -212,7 +212,7 @@ public class ArmyManager
         {
             for (int i = 0; i < armyLst.Count; i++)
             {
-                if (armyLst[i].Status == 1)
+                if (armyLst[i].Status == ArmyStatus.Alive)
                 {  // 如果兵力不为0，有兵才有兵力
                     strength += armyLst[i].Info.Combat_strength;
               
@@ -231,7 +231,7 @@ public class ArmyManager
         {
             for (int i = 0; i < armys.Count; i++)
             {
-                if (armys[i].Status == 1)
+                if (armys[i].Status == ArmyStatus.Alive)
                 { // 如果兵力不为0，有兵才有兵力
                     if (armys[i].Type == (int)eArmyType.assault)
                     {
@@ -261,7 +261,7 @@ public class ArmyManager
         {
             for (int i = 0; i < armyLst.Count; i++)
             {
-                if (armyLst[i].Status == 1 && armyLst[i].Type != (int)eArmyType.assault)
+                if (armyLst[i].Status == ArmyStatus.Alive && armyLst[i].Type != (int)eArmyType.assault)
                 { // 如果兵力不为0，有兵才有兵力
                     strength += armyLst[i].Info.Combat_strength;
                 }
@@ -448,7 +448,7 @@ public class ArmyManager
         Army newArmy = GetOneIdleArmy(newType);
         if (newArmy != null)
         {
-            newArmy.Status = 1;
+            newArmy.Status = ArmyStatus.Alive;
             newArmy.Position = pos;
         }
         return newArmy;

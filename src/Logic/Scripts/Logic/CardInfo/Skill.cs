@@ -38,7 +38,7 @@ public class HeroSkill_9 : HeroSkill
         // 晋升找到的普通兵
         if (sold != null)
         {
-            CombatManager.Instance.Cob.UpgradeArmy(sold, 2);
+            CombatManager.Instance.Cob.UpgradeArmy(sold, (int)eArmyType.cvalry);
         }
 
     }
@@ -47,7 +47,7 @@ public class HeroSkill_9 : HeroSkill
     {
         for (int i = 0; i < lst.Count; i++)
         {
-            if (lst[i] != null && lst[i].Type == 1)
+            if (lst[i] != null && lst[i].Type == (int)eArmyType.footman)
             {
                 return lst[i];
             }
@@ -61,7 +61,7 @@ public class HeroSkill_9 : HeroSkill
         Army sold = null;
         for (int i = 0; i < lst.Count; i++)
         {
-            if (lst[i] != null && lst[i].Type == 1 && lst[i].Position < minPos)
+            if (lst[i] != null && lst[i].Type == (int)eArmyType.footman && lst[i].Position < minPos)
             {
                 minPos = lst[i].Position;
                 sold = lst[i];

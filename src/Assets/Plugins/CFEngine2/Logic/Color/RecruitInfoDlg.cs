@@ -24,7 +24,7 @@ public class RecruitInfoDlg : MonoBehaviour {
             regs = CombatManager.Instance.Cob.DataMgr.RegionMgr.GetOccupyCitys(CombatManager.Instance.Cob.DataMgr.LordMgr.MyLordid);
         }
         else if (CombatManager.Instance.Cob.DataMgr.RoundInfoMgr.GetRoundState() == RoundState.Recruit) {
-            List<Order> orders = lord.OrderManager.GetDeployedOrders(6);
+            List<Order> orders = lord.OrderManager.GetDeployedOrders(OrderType.Recruit);
             if (orders != null && orders.Count > 0) {
                 for (int i = 0; i < orders.Count; i++) {
                     Order o = orders[i];
@@ -65,11 +65,11 @@ public class RecruitInfoDlg : MonoBehaviour {
             return "（已征募）";
         }
         Lord lord = CombatManager.Instance.Cob.DataMgr.LordMgr.GetLordById(CombatManager.Instance.Cob.DataMgr.LordMgr.MyLordid);
-        List<Army> armys = lord.ArmyManager.AllArmysOnRegion(reg.Id, 1);
+        List<Army> armys = lord.ArmyManager.AllArmysOnRegion(reg.Id, (int)eArmyType.footman);
         if (armys.Count > 0) {
-            int cao = lord.ArmyManager.GetArmyStock(2);
-            int chariot = lord.ArmyManager.GetArmyStock(3);
-            if (cao == 0 && chariot == 0 && !CheckAdjanceRecruit(reg))
+            int cavalry = lord.ArmyManager.GetArmyStock((int)eArmyType.cvalry);
+            int chariot = lord.ArmyManager.GetArmyStock((int)eArmyType.assault);
+            if (cavalry == 0 && chariot == 0 && !CheckAdjanceRecruit(reg))
             {
                 return "（不可征募）";
             }

@@ -142,7 +142,7 @@ public class Combat
         Army recruitedArmy = DataMgr.GetArmyManager(lordId).GetOneIdleArmy(armyType);
         if (recruitedArmy != null)
         {
-            recruitedArmy.Status = 1;
+            recruitedArmy.Status = ArmyStatus.Alive;
             recruitedArmy.Position = recruitReg;
             DataMgr.RegionMgr.OccupyRegion(lordId, recruitReg);
             OnRecruit(recruitedArmy);
@@ -155,7 +155,7 @@ public class Combat
         Army recruitedArmy = DataMgr.GetArmyManager(lordId).GetArmyById(armyId);
         if (recruitedArmy != null)
         {
-            recruitedArmy.Status = 1;
+            recruitedArmy.Status = ArmyStatus.Alive;
             recruitedArmy.Position = recruitReg;
             DataMgr.RegionMgr.OccupyRegion(lordId, recruitReg);
             OnRecruit(recruitedArmy);
@@ -246,7 +246,7 @@ public class Combat
     {
         for (int i = 0; i < armyLst.Count; i++)
         {
-            armyLst[i].Status = 2;
+            armyLst[i].Status = ArmyStatus.Defeated;
         }
         March(armyLst, retreatRegion);
     }
@@ -285,7 +285,7 @@ public class Combat
                         Army army = lord.ArmyManager.GetOneIdleArmy(kv.Key);
                         if (army != null)
                         {
-                            army.Status = 1;
+                            army.Status = ArmyStatus.Alive;
                             army.Position = iInfo.Region_id;
                             DataMgr.RegionMgr.OccupyRegion(lord.LordID, iInfo.Region_id);
                             OnRecruit(army);

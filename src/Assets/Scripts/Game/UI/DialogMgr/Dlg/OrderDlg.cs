@@ -176,23 +176,23 @@ public class OrderDlg : MonoBehaviour
         }
         if (order.Info.Use_star == 1)
         {
-            int laiStrType = CombatManager.Instance.Cob.DataMgr.PowerMgr.GetPowerOfLord(ePowerType.eptStrategy, player.LordID);
-            int contLaiCnt = 0;
-            if (laiStrType == 1)
+            int strategy = CombatManager.Instance.Cob.DataMgr.PowerMgr.GetPowerOfLord(ePowerType.eptStrategy, player.LordID);
+            int maxStarOrderCnt = 0;
+            if (strategy == (int)eStrategyPower.星_3)
             {
-                contLaiCnt = 3;
+                maxStarOrderCnt = 3;
             }
-            else if (laiStrType == 2)
+            else if (strategy == (int)eStrategyPower.星_2)
             {
-                contLaiCnt = 2;
+                maxStarOrderCnt = 2;
             }
             else
             {
-                contLaiCnt = 1;
+                maxStarOrderCnt = 1;
             }
-            if (contLaiCnt <= lord.OrderManager.StarOrderUseCnt)
+            if (maxStarOrderCnt <= lord.OrderManager.StarOrderUseCnt)
             {
-                return string.Format("最多使用{0}个特殊指令！", contLaiCnt);
+                return string.Format("最多使用{0}个特殊指令！", maxStarOrderCnt);
             }
         }
         if (order.Position != 0)
@@ -203,7 +203,7 @@ public class OrderDlg : MonoBehaviour
         {
             return "征兵指令必须放在州或郡！";
         }
-        if(order.Info.Type == 5 && regionInfo.Type == 2)
+        if(order.Info.Type == OrderType.Tax && regionInfo.Type == RegionType.Sea)
         {
             return "征税指令不能部署在水域";
         }
@@ -234,23 +234,23 @@ public class OrderDlg : MonoBehaviour
         OrderInfo newOrder = ConfigMgr.Instance.GetOrder(dstOrderId);
         if (newOrder.Use_star == 1)
         {
-            int laiStrType = CombatManager.Instance.Cob.DataMgr.PowerMgr.GetPowerOfLord(ePowerType.eptStrategy, lord.LordID);
-            int contLaiCnt = 0;
-            if (laiStrType == 1)
+            int strategy = CombatManager.Instance.Cob.DataMgr.PowerMgr.GetPowerOfLord(ePowerType.eptStrategy, lord.LordID);
+            int maxStarOrderCnt = 0;
+            if (strategy == (int)eStrategyPower.星_3)
             {
-                contLaiCnt = 3;
+                maxStarOrderCnt = 3;
             }
-            else if (laiStrType == 2)
+            else if (strategy == (int)eStrategyPower.星_2)
             {
-                contLaiCnt = 2;
+                maxStarOrderCnt = 2;
             }
             else
             {
-                contLaiCnt = 1;
+                maxStarOrderCnt = 1;
             }
-            if (contLaiCnt <= lord.OrderManager.StarOrderUseCnt - oldOrder.Info.Use_star)
+            if (maxStarOrderCnt <= lord.OrderManager.StarOrderUseCnt - oldOrder.Info.Use_star)
             {
-                return string.Format("最多使用{0}个特殊指令！", contLaiCnt);
+                return string.Format("最多使用{0}个特殊指令！", maxStarOrderCnt);
             }
         }
         RegionInfo regionInfo = ConfigMgr.Instance.GetRegion(regionId);
@@ -258,7 +258,7 @@ public class OrderDlg : MonoBehaviour
         {
             return "征兵指令必须放在州或郡！";
         }
-        if(newOrder.Type == 5 && regionInfo.Type == 2)
+        if(newOrder.Type == OrderType.Tax && regionInfo.Type == RegionType.Sea)
         {
             return "征税指令不能部署在水域";
         }

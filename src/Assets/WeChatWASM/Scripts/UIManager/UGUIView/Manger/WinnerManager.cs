@@ -89,7 +89,7 @@ public class WinnerManager
         List<int> curlst = new List<int>();
         for (int i = 0; i < lordlst.Count; i++)
         {
-            NowCount = CombatManager.Instance.Cob.DataMgr.RegionMgr.GetOccupyCitys(lordlst[i], 2).Count;
+            NowCount = CombatManager.Instance.Cob.DataMgr.RegionMgr.GetOccupyCitys(lordlst[i], CityType.State).Count;
             if (NowCount > flag)
             {
                 curlst.Clear();
