@@ -148,19 +148,19 @@ public class ArmyDlg : MonoBehaviour
         }
     }
 
-    private void OperArmy(PointerEventData eventData, int armyId)
+    private void OperArmy(PointerEventData eventData, int armyType)
     {
         if (isUpgrade)
         {
-            Upgrade(armyId);
+            Upgrade(armyType);
         }
         else if (CombatManager.Instance.Cob.DataMgr.RoundInfoMgr.GetRoundState() == RoundState.Recruit)
         {
-            Recruit(eventData, armyId);
+            Recruit(eventData, armyType);
         }
         else if (CombatManager.Instance.Cob.DataMgr.RoundInfoMgr.GetRoundState() == RoundState.WorldRecruit)
         {
-            WorldEventRecruit(eventData, armyId);
+            WorldEventRecruit(eventData, armyType);
         }
     }
 

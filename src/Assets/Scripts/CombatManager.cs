@@ -194,7 +194,7 @@ public class CombatManager
         {
             //新add的时候
             curLord = new Lord();
-            curLord.CorpFrom(syncOb.obj);
+            curLord.CopyFrom(syncOb.obj);
             curLord.HeroManager.Init(curLord.LordID);
             Cob.DataMgr.LordMgr.AddLord(curLord);
 

@@ -10,7 +10,7 @@ using UnityEngine.Events;
 public class ArmyCtrlBhr : MonoBehaviour
 {
 	public Action<PointerEventData> onClick;
-	private int armyId;
+	private int armyType;
     
 	void Awake()
 	{
@@ -19,9 +19,9 @@ public class ArmyCtrlBhr : MonoBehaviour
 		});
 	}
 
-	public void SetData(int armyId)
+	public void SetData(int armyType)
 	{
-		this.armyId = armyId;
+		this.armyType = armyType;
 	}
 
 	private void OnClickBtn(PointerEventData eventData)

@@ -393,13 +393,13 @@ public class CArmyCanvas : CObject
         }
     }
 
-    Sprite GetArmySelectedIcon(int armyId)
+    Sprite GetArmySelectedIcon(int armyType)
     {
         if (null == spriteAtlas)
         {
             return null;
         }
-        switch ((eArmyType)armyId)
+        switch ((eArmyType)armyType)
         {
             case eArmyType.footman:
                 return spriteAtlas.GetSprite("footman_choose");
@@ -414,13 +414,13 @@ public class CArmyCanvas : CObject
         }
     }
 
-    Sprite GetCanReduceArmyIcon(int armyId)
+    Sprite GetCanReduceArmyIcon(int armyType)
     {
         if (null == spriteAtlas)
         {
             return null;
         }
-        switch ((eArmyType)armyId)
+        switch ((eArmyType)armyType)
         {
             case eArmyType.footman:
                 return spriteAtlas.GetSprite("footman_reduce");

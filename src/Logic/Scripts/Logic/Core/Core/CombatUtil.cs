@@ -9,19 +9,19 @@ public static class CombatUtil
         Lord lord = CombatManager.Instance.Cob.DataMgr.LordMgr.GetLordById(region.OccupiedLordId);
         if(lord !=null)
         {
-            Order ograder = lord.OrderManager.GetDeployedOrder(region.Id);
-            if (ograder == null)
+            Order order = lord.OrderManager.GetDeployedOrder(region.Id);
+            if (order == null)
             {
                 return Strength;
             }
 
-            if (Attack&&ograder.Info.Type == OrderType.March)
+            if (Attack&&order.Info.Type == OrderType.March)
             {
-                Strength += ograder.Info.Combat_strength;
+                Strength += order.Info.Combat_strength;
             }
-            if (!Attack&&ograder.Info.Type == OrderType.Defense)
+            if (!Attack&&order.Info.Type == OrderType.Defense)
             {
-                Strength += ograder.Info.Combat_strength;
+                Strength += order.Info.Combat_strength;
             }
         }
         return Strength;
@@ -96,11 +96,11 @@ public static class CombatUtil
                 if (lordId == region.OccupiedLordId)
                 {
                     //判断自己控制的地块上是否有自己的支援命令
-                    Order Ograder = lord.OrderManager.GetDeployedOrder(aLands[i]);
-                    if (Ograder!=null && Ograder.Info.Type ==OrderType.Assist)
+                    Order order = lord.OrderManager.GetDeployedOrder(aLands[i]);
+                    if (order!=null && order.Info.Type ==OrderType.Assist)
                     {
                         //计算支援命令强度
-                        value += Ograder.Info.Combat_strength;
+                        value += order.Info.Combat_strength;
                         //计算支援士兵战力：进攻时按目标地块计算，防守时按所在地块计算
                         if(attack)
                         {
@@ -138,8 +138,8 @@ public static class CombatUtil
                 if (lordId == region.OccupiedLordId)
                 {
                     //判断自己控制的地块上是否有自己的支援命令
-                    Order Ograder = lord.OrderManager.GetDeployedOrder(aLst[i]);
-                    if (Ograder != null && Ograder.Info.Type == OrderType.Assist)
+                    Order order = lord.OrderManager.GetDeployedOrder(aLst[i]);
+                    if (order != null && order.Info.Type == OrderType.Assist)
                     {
                         armys.AddRange(lord.ArmyManager.AllArmysOnRegion(aLst[i]));
                     }
@@ -163,11 +163,11 @@ public static class CombatUtil
             if (lord!=null && fans.Contains(lord.LordID))
             {
                 //判断自己控制的地块上是否有自己的支援命令
-                Order Ograder = lord.OrderManager.GetDeployedOrder(aLst[i]);
-                if (Ograder != null&& Ograder.Info.Type == OrderType.Assist)
+                Order order = lord.OrderManager.GetDeployedOrder(aLst[i]);
+                if (order != null&& order.Info.Type == OrderType.Assist)
                 {
                     //计算支援命令强度
-                    value += Ograder.Info.Combat_strength;
+                    value += order.Info.Combat_strength;
                     //计算支援士兵战力：进攻时按目标地块计算，防守时按所在地块计算
                     if (attack)
                     {
@@ -198,8 +198,8 @@ public static class CombatUtil
             if(lord!=null && lord.LordID!= attacklord && lord.LordID != defendlord)
             {
                 //判断自己控制的地块上是否有自己的支援命令
-                Order Ograder = lord.OrderManager.GetDeployedOrder(regid);
-                if (Ograder != null && Ograder.Info.Type == OrderType.Assist)
+                Order order = lord.OrderManager.GetDeployedOrder(regid);
+                if (order != null && order.Info.Type == OrderType.Assist)
                 {
                     if(!lordlist.Contains(lord.LordID))
                     {
@@ -228,8 +228,8 @@ public static class CombatUtil
             if (lord != null&& fans.Contains(lord.LordID))
             {
                 //判断自己控制的地块上是否有自己的支援命令
-                Order Ograder = lord.OrderManager.GetDeployedOrder(aLst[i]);
-                if (Ograder != null && Ograder.Info.Type == OrderType.Assist)
+                Order order = lord.OrderManager.GetDeployedOrder(aLst[i]);
+                if (order != null && order.Info.Type == OrderType.Assist)
                 {
                     armys.AddRange(lord.ArmyManager.AllArmysOnRegion(aLst[i]));
                 }

@@ -85,7 +85,7 @@ public class Lord
         return new Lord { LordID = lordid, LordType = lordtype, isAI = isai };
     }
 
-    public void CorpFrom(object obj)
+    public void CopyFrom(object obj)
     {
         if (obj.GetType() != typeof(Lord))
         {

@@ -15,25 +15,25 @@ public class OrderDlg : MonoBehaviour
     {
         gameObject.SetActive(false);
 
-        UICtrlPair dialogue = GetComponent<UICtrlPair>();
+        UICtrlPair uiCtrlPair = GetComponent<UICtrlPair>();
         orderPrefabs = new Dictionary<int, GameObject>();
-        orderPrefabs.Add(1, dialogue.GetCtrl("行军-1"));
-        orderPrefabs.Add(2, dialogue.GetCtrl("行军+0"));
-        orderPrefabs.Add(3, dialogue.GetCtrl("行军+1"));
-        orderPrefabs.Add(4, dialogue.GetCtrl("防御1"));
-        orderPrefabs.Add(5, dialogue.GetCtrl("防御2"));
-        orderPrefabs.Add(6, dialogue.GetCtrl("特殊防御"));
-        orderPrefabs.Add(7, dialogue.GetCtrl("突袭1"));
-        orderPrefabs.Add(8, dialogue.GetCtrl("突袭2"));
-        orderPrefabs.Add(9, dialogue.GetCtrl("特殊突袭"));
-        orderPrefabs.Add(10, dialogue.GetCtrl("支援1"));
-        orderPrefabs.Add(11, dialogue.GetCtrl("支援2"));
-        orderPrefabs.Add(12, dialogue.GetCtrl("特殊支援"));
-        orderPrefabs.Add(13, dialogue.GetCtrl("征税1"));
-        orderPrefabs.Add(14, dialogue.GetCtrl("征税2"));
-        orderPrefabs.Add(15, dialogue.GetCtrl("征兵"));
-        dialogue.GetCtrlComponent<Button>("CloseBtn").onClick.AddListener(CloseDlg);
-        titleTxt = dialogue.GetCtrlComponent<Text>("Title");
+        orderPrefabs.Add(1, uiCtrlPair.GetCtrl("行军-1"));
+        orderPrefabs.Add(2, uiCtrlPair.GetCtrl("行军+0"));
+        orderPrefabs.Add(3, uiCtrlPair.GetCtrl("行军+1"));
+        orderPrefabs.Add(4, uiCtrlPair.GetCtrl("防御1"));
+        orderPrefabs.Add(5, uiCtrlPair.GetCtrl("防御2"));
+        orderPrefabs.Add(6, uiCtrlPair.GetCtrl("特殊防御"));
+        orderPrefabs.Add(7, uiCtrlPair.GetCtrl("突袭1"));
+        orderPrefabs.Add(8, uiCtrlPair.GetCtrl("突袭2"));
+        orderPrefabs.Add(9, uiCtrlPair.GetCtrl("特殊突袭"));
+        orderPrefabs.Add(10, uiCtrlPair.GetCtrl("支援1"));
+        orderPrefabs.Add(11, uiCtrlPair.GetCtrl("支援2"));
+        orderPrefabs.Add(12, uiCtrlPair.GetCtrl("特殊支援"));
+        orderPrefabs.Add(13, uiCtrlPair.GetCtrl("征税1"));
+        orderPrefabs.Add(14, uiCtrlPair.GetCtrl("征税2"));
+        orderPrefabs.Add(15, uiCtrlPair.GetCtrl("征兵"));
+        uiCtrlPair.GetCtrlComponent<Button>("CloseBtn").onClick.AddListener(CloseDlg);
+        titleTxt = uiCtrlPair.GetCtrlComponent<Text>("Title");
         btnAutoClose.onClick.AddListener(CloseDlg);
 
         Init();
