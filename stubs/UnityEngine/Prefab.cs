@@ -191,11 +191,11 @@ namespace UnityEngine
             return null;
         }
 
-        /// <summary>"fields": values for the fields or properties of the node's components;
-        /// for an object reference, a path from the prefab root (a sprite or texture: its name).</summary>
         /// <summary>Fields a description sets to null on purpose: binding leaves them null.</summary>
         static readonly HashSet<(Component, FieldInfo)> keptNull = new HashSet<(Component, FieldInfo)>();
 
+        /// <summary>"fields": values for the fields or properties of the node's components;
+        /// for an object reference, a path from the prefab root (a sprite or texture: its name).</summary>
         static void ApplyFields(GameObject go, JsonElement desc, GameObject root)
         {
             if (!desc.TryGetProperty("fields", out JsonElement fields)) return;
