@@ -186,7 +186,6 @@ public class CombatManager
     //领主发生变化
     private void OnLordDataChanged(SyncObject syncOb)
     {
-        int syncType = syncOb.SyncType;
         Lord lord = (Lord)syncOb.obj;
 
         Lord curLord = Cob.DataMgr.LordMgr.GetLordById(lord.LordID);
@@ -216,7 +215,6 @@ public class CombatManager
     //区域发生变化
     private void OnRegionDataChanged(SyncObject syncOb)
     {
-        int syncType = syncOb.SyncType;
         Region reg = (Region)syncOb.obj;
 
         Region curReg = Cob.DataMgr.RegionMgr.GetRegionByID(reg.Id);
@@ -231,7 +229,6 @@ public class CombatManager
         int lordId = syncOb.Lordid;
         Lord lord = Cob.DataMgr.LordMgr.GetLordById(lordId);
 
-        int syncType = syncOb.SyncType;
         Order order = (Order)syncOb.obj;
         int orderId = order.Id;
         Order orderObj = Cob.DataMgr.GetOrderManager(lordId).GetOrderByID(orderId);
@@ -257,9 +254,6 @@ public class CombatManager
     private void OnHeroDataChanged(SyncObject syncOb)
     {
         int lordId = syncOb.Lordid;
-        Lord lord = Cob.DataMgr.LordMgr.GetLordById(lordId);
-
-        int syncType = syncOb.SyncType;
 
         Hero hero = (Hero)syncOb.obj;
         int heroId = hero.Id;
@@ -277,7 +271,6 @@ public class CombatManager
 
     private void OnPowerDataChanged(SyncObject syncOb)
     {
-        int syncType = syncOb.SyncType;
         Power power = (Power)syncOb.obj;
         Power curPower = Cob.DataMgr.PowerMgr.GetPower(power.PowerType);
         curPower.CopyFrom(syncOb.obj);
@@ -307,9 +300,6 @@ public class CombatManager
 
     private void OnFightDataChanged(SyncObject syncOb)
     {
-        int lordId = syncOb.Lordid;
-        Lord lord = Cob.DataMgr.LordMgr.GetLordById(lordId);
-        int syncType = syncOb.SyncType;
         Cob.DataMgr.FightMgr.FightData.CopyFrom(syncOb.obj);
     }
 
@@ -321,8 +311,6 @@ public class CombatManager
             return;
         }
 
-        int lordId = syncOb.Lordid;
-        Lord lord = Cob.DataMgr.LordMgr.GetLordById(lordId);
         int syncType = syncOb.SyncType;
 
         bool initState = (syncType == DataSyncType.Add);
@@ -787,8 +775,6 @@ public class CombatManager
 
     private void OnStepWorldEvent1_Begin()
     {
-        int lordId = Cob.DataMgr.LordMgr.MyLordid;
-
         int eventId = int.Parse(Cob.DataMgr.StepProgressMgr.GetValueFromParam("eventid"));
 
         EndWorldEvent(eMsgHeadDefine.msgWorldEvent1_End, 0);
@@ -893,8 +879,6 @@ public class CombatManager
 
     private void OnStepWorldEvent2_Begin()
     {
-        int lordId = Cob.DataMgr.LordMgr.MyLordid;
-
         int eventId = int.Parse(Cob.DataMgr.StepProgressMgr.GetValueFromParam("eventid"));
 
         EndWorldEvent(eMsgHeadDefine.msgWorldEvent2_End, 0);
@@ -937,8 +921,6 @@ public class CombatManager
 
     private void OnStepWorldEvent3_Begin()
     {
-        int lordId = Cob.DataMgr.LordMgr.MyLordid;
-        Lord lord = Cob.DataMgr.LordMgr.GetLordById(lordId);
         int eventId = int.Parse(Cob.DataMgr.StepProgressMgr.GetValueFromParam("eventid"));
 
         EndWorldEvent(eMsgHeadDefine.msgWorldEvent3_End, 0);
@@ -1775,7 +1757,6 @@ public class CombatManager
         {
             foreach(KeyValuePair<int, List<int>> pair in captureDic)
             {
-                int seaReg = pair.Key;
                 List<int> info = pair.Value;//捕获数据：领主id、指令id、船只id列表
                 if(null != info && info.Count >= 3)
                 {
@@ -2168,7 +2149,6 @@ public class CombatManager
     {
         Lord fromRegLord = Cob.DataMgr.LordMgr.GetLordById(fromRegLordId);
 
-        Dictionary<int, int> opLordDic = new Dictionary<int, int>();
         Dictionary<int, int> lordMarchDic = fromRegLord.ArmyManager.marchDic;
         Dictionary<int, int> moneyCtrDic = fromRegLord.ArmyManager.MoneyCtrlDic;
 
@@ -2374,8 +2354,6 @@ public class CombatManager
     //撤销操作
     private void OnRevoke()
     {
-        Lord lord = Cob.DataMgr.LordMgr.GetLordById(Cob.DataMgr.LordMgr.MyLordid);
-
         if (OperateManager.Instance.IsEmpty())
         {
             return;

@@ -205,9 +205,6 @@ public class ArmyManager
         int strength = 0;
         List<Army> armyLst = AllArmysOnRegion(regionId);
 
-
-        Region region = CombatManager.Instance.Cob.DataMgr.RegionMgr.GetRegionByID(regionId);
-
         if (armyLst != null)
         {
             for (int i = 0; i < armyLst.Count; i++)
